@@ -1,0 +1,9 @@
+using Autofac;
+
+namespace MiroVan.Infrastructure.DI
+{
+    public interface IAutoFacRegister
+    { 
+        IContainer RegisterAutoFac(ContainerBuilder builder);
+    }
+}

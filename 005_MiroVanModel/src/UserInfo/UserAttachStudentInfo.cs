@@ -1,0 +1,37 @@
+using Newtonsoft.Json;
+using System;
+using MiroVan.ServiceModel;
+
+namespace MiroVan.Model.UserInfo
+{
+    /// <summary>
+    /// 用户附属学生信息
+    /// </summary>
+    public class UserAttachStudentInfo
+    {
+        public string id { get; set; }
+        public decimal monkeyCoin { get; set; }
+        public string rankId { get; set; }
+        /// <summary>
+        /// 小马币等级名称
+        /// </summary>
+        public string rankName { get; set; }
+        /// <summary>
+        /// 小马币等级排名
+        /// </summary>
+        public string rankNo { get; set; }
+        public decimal freeCoin { get; set; }
+        /// <summary>
+        /// 小马币等级图标
+        /// </summary>
+        public string rankImageUrl { get; set; }
+        /// <summary>
+        /// 学习币
+        /// </summary>
+        public string experienceValue { get; set; }
+        [JsonConverter(typeof(UnixTimeSpanToDateTimeConvert))]
+        public DateTime createTime { get; set; }
+        [JsonConverter(typeof(UnixTimeSpanToDateTimeConvert))]
+        public DateTime modifyTime { get; set; }
+    }
+}

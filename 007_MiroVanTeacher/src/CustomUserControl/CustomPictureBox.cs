@@ -1,0 +1,9 @@
+using System.Windows.Forms;
+
+namespace MiroVan.Teacher.CustomUserControl
+{
+    public class CustomPictureBox : PictureBox
+    {
+
+    }
+}

@@ -1,0 +1,11 @@
+namespace MiroVan.ViewModel.NimLiveRoom
+{
+    public enum FileUploadResponseCode
+    {
+        FileSuffixError,
+        FileStartUpload,
+        FileUploadSuccess,
+        FileUploadFailed,
+        WordToPdfError
+    }
+}

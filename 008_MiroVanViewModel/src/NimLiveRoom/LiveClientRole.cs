@@ -1,0 +1,9 @@
+namespace MiroVan.ViewModel.NimLiveRoom
+{
+    public enum LiveClientRole
+    {
+        Anchor,
+        CanCommunication,
+        Audience
+    }
+}

@@ -1,0 +1,13 @@
+namespace MiroVan.ViewModel.NimLiveRoom
+{
+    /// <summary>
+    /// 网络状态枚举
+    /// </summary>
+    public enum NetWorkStatus
+    {
+        Good,
+        Normal,
+        Bad,
+        VeryBad
+    }
+}

@@ -1,0 +1,9 @@
+namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
+{
+    public enum StudentSignState
+    {
+        Siging,
+        Signed,
+        NotSign
+    }
+}

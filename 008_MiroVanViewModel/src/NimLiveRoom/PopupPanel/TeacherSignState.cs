@@ -1,0 +1,9 @@
+namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
+{
+    public enum TeacherSignState
+    {
+        ReadyToStart,
+        Siging,
+        End
+    }
+}

@@ -1,0 +1,18 @@
+namespace MiroVan.ViewModel.NimLiveRoom.Request
+{
+    public enum MessageType
+    {
+        PlainText,
+        Gift,
+        PcLockScreen,
+        PcReleaseScreen,
+        StudentSign,
+        StudentSignCallBack,
+        StudentSignEnd,
+        InClassPractice,
+        WhiteboardAuthority,
+        WhiteboardLoseAuthority,
+        AudioMute,
+        CancelAudioMute
+    }
+}

@@ -1,0 +1,8 @@
+namespace MiroVan.ViewModel.NimLiveRoom.Request
+{
+    public enum WrapperMessageType
+    {
+        Gift=1,
+        ChatRoomMessage=3
+    }
+}
