@@ -50,7 +50,11 @@ namespace MiroVan.CommonHelper
         InCourse = 0,
         WaitToCourse = 1,
         EndOfCourse = 2,
-        Other = 3
+        Other = 3,
+        NOTSTARTED = WaitToCourse,
+        DOING = InCourse,
+        ENDED = EndOfCourse,
+        UNKNOWN = Other
     }
 
     public enum CourseStatus
@@ -60,7 +64,8 @@ namespace MiroVan.CommonHelper
         CourseEnd = 2,
         SpecialStatus = 3,
         Absent = 4,
-        SystemProcessing = 5
+        SystemProcessing = 5,
+        Present = Coursing
     }
 
     public enum DetectionProcess
@@ -235,7 +240,8 @@ namespace MiroVan.CommonHelper
     {
         Student = 0,
         Teacher = 1,
-        Agency = 2
+        Agency = 2,
+        t = Teacher
     }
 
     /// <summary>
@@ -248,6 +254,9 @@ namespace MiroVan.CommonHelper
         [StringValue("mfit")] Mfit,
         [StringValue("fill")] Fill,
         [StringValue("pad")] Pad,
-        [StringValue("fixed")] Fixed
+        [StringValue("fixed")] Fixed,
+        [StringValue("fill")] cut = Fill,
+        [StringValue("fill")] fill = Fill,
+        [StringValue("pad")] pad = Pad
     }
 }

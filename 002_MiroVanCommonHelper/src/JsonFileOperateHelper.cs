@@ -79,7 +79,7 @@ namespace MiroVan.CommonHelper
 
                 if (string.IsNullOrEmpty(listStr))
                 {
-                    return null;
+                    return new List<T>();
                 }
 
                 return JsonConvert.DeserializeObject<List<T>>(listStr);

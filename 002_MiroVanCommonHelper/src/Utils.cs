@@ -201,7 +201,7 @@ namespace MiroVan.CommonHelper
             }
         }
 
-        public static string GetDateString(DateTime date, string formater)
+        public static string GetDateString(this DateTime date, string formater)
         {
             if (date == DateTime.MinValue)
                 return string.Empty;
@@ -209,7 +209,7 @@ namespace MiroVan.CommonHelper
             return date.ToString(formater);
         }
 
-        public static string GetDateString(DateTime? date, string formater)
+        public static string GetDateString(this DateTime? date, string formater)
         {
             if (date == null || date.Value == DateTime.MinValue)
                 return string.Empty;
@@ -225,7 +225,7 @@ namespace MiroVan.CommonHelper
         /// <param name="keepLength">截取后保留字符长度</param>
         /// <param name="suffix">保留连接符（若有，默认为...）</param>
         /// <returns></returns>
-        public static string StringCutting(string source, int maxLength, int keepLength, string suffix = "...")
+        public static string StringCutting(this string source, int maxLength, int keepLength, string suffix = "...")
         {
             if (string.IsNullOrEmpty(source) || keepLength <= 0 || maxLength <= 0)
                 return string.Empty;

@@ -10,7 +10,7 @@ namespace MiroVan.Services.BllWrapper
 {
     public class BllWarpper
     {
-        public static async Task<BllResponseDataModel<TResult>> Wrapper<T, TResult>(Action<T, BllResponseDataModel<TResult>> action, string requestUrl, KeyValuePair<string, string>[] param, bool isRefreshToken = false, System.Threading.CancellationTokenSource cts = null)
+        public static async Task<BllResponseDataModel<TResult>> Wrapper<T, TResult>(Action<T, BllResponseDataModel<TResult>> action, string requestUrl, KeyValuePair<string, string>[] param = null, bool isRefreshToken = false, System.Threading.CancellationTokenSource cts = null)
         {
             var bllResponseData = new BllResponseDataModel<TResult>();
             int retryTime = 0;

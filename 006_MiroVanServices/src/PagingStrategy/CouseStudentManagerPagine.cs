@@ -5,11 +5,9 @@ using AutoMapper;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using MiroVan.IServices;
-using MiroVan.IServices.IStudent;
 using MiroVan.Model;
 using MiroVan.Model.Student;
 using MiroVan.Services.BllWrapper;
-using MiroVan.Services.Student;
 using MiroVan.ServiceModel.Course;
 
 namespace MiroVan.Services.PagingStrategy

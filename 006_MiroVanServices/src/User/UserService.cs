@@ -35,7 +35,7 @@ namespace MiroVan.Services.User
                 new KeyValuePair<string, string>("password", userRegister.Password),
                 new KeyValuePair<string, string>("confirmPassword", userRegister.Password),
                 new KeyValuePair<string, string>("ticketNo", userRegister.ValidateCode),
-                new KeyValuePair<string, string>("type", ((int) (BusinessType.Teacher)).ToString())
+                new KeyValuePair<string, string>("type", ((int) (CommonHelper.UserAccountType.Teacher)).ToString())
             };
             var responseModel =
                 await BllWarpper.Wrapper<dynamic, dynamic>(null, _userRegisterApiUrl, requestParams);

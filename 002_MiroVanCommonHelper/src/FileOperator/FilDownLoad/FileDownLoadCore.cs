@@ -136,6 +136,10 @@ namespace MiroVan.CommonHelper.FileOperator.FilDownLoad
             {
                 throw new Exception(ex.Message);
             }
+            finally
+            {
+                _semaphore.Release(); //释放信号量
+            }
         }
 
         #region DownLoad工具
@@ -289,10 +293,6 @@ namespace MiroVan.CommonHelper.FileOperator.FilDownLoad
                     PopupHandler.PopupException(e.Message);
                 }
             }
-            finally
-            {
-                _semaphore.Release(); //释放信号量
-            }
         }
 
         private async Task FtpDownLoadFileAsync(FileDownLoadProperty fileDownLoadProperty)
@@ -322,7 +322,7 @@ namespace MiroVan.CommonHelper.FileOperator.FilDownLoad
             //线程同步
             await _semaphore.WaitAsync();
 
-            PrioritizableTask taskInRun = _taskCollection.GetNextTask();
+            Task taskInRun = _taskCollection.GetNextTask();
             taskInRun?.Start();
         }
 
@@ -563,7 +563,7 @@ namespace MiroVan.CommonHelper.FileOperator.FilDownLoad
             {
                 FileDownLoadProperty removedItem =
                     await
-                        JsonFileOperateHelper.RemoveItemFromListAsync(DownLoadJsonFile,
+                        JsonFileOperateHelper.RemoveItemFromListAsync<FileDownLoadProperty>(DownLoadJsonFile,
                             item => item.FileId.Equals(fileDownLoadProperty.FileId));
                 if ((removedItem != null) && File.Exists(_downLoadFileDic + fileDownLoadProperty.FileName))
                 {
