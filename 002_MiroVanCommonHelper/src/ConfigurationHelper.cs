@@ -73,7 +73,7 @@ namespace MiroVan.CommonHelper
         /// <summary>
         /// 服务端请求链接
         /// </summary>
-        public static string RequestBaseUrl => "https://www.onlineclass.example";
+        public static string RequestBaseUrl => ConfigurationManager.AppSettings["RequestBaseUrl"] ?? "https://www.onlineclass.example";
 
         /// <summary>
         /// 当前客户端版本

@@ -1,0 +1,47 @@
+using System;
+using System.IO;
+using System.Reflection;
+using MiroVan.CommonHelper;
+using MiroVan.Infrastructure;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MiroVan.Tests
+{
+    /// <summary>
+    /// Starts the program once for the whole run, as App does: ApplicationStart.OnStart() in a fresh
+    /// working folder (the settings and download files live under "D:\..." relative to it here).
+    /// </summary>
+    public static class TestHost
+    {
+        private static readonly object Gate = new object();
+        private static bool _started;
+
+        public static string WorkDir { get; private set; }
+
+        public static void Start()
+        {
+            lock (Gate)
+            {
+                if (_started) return;
+                // The test runner's AppDomain has its base folder without the trailing separator that a
+                // started program's has, and the program appends file names to it.
+                var setup = (AppDomainSetup)typeof(AppDomain).GetProperty("SetupInformationNoCopy", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AppDomain.CurrentDomain);
+                setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
+                WorkDir = Path.Combine(Path.GetTempPath(), "mirovan-tests-" + Guid.NewGuid().ToString("N"));
+                // The program's Windows paths ("D:\MiroVanUserInfo", "Config\emojis.json") are, on Linux,
+                // plain names with a backslash in them: the folder the installer makes on drive D: is
+                // made in the working folder, and the shipped Config/emojis.json is copied to the name
+                // EmojiHelper opens.
+                Directory.CreateDirectory(WorkDir);
+                Directory.CreateDirectory(Path.Combine(WorkDir, ConfigurationHelper.DownLoadingDic));
+                var baseDir = AppDomain.CurrentDomain.BaseDirectory;
+                File.Copy(Path.Combine(baseDir, "Config", "emojis.json"), baseDir + @"Config\emojis.json", true);
+                Environment.CurrentDirectory = WorkDir;
+                ApplicationStart.OnStart();
+                _started = true;
+            }
+        }
+    }
+}
