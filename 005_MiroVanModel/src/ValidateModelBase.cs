@@ -63,6 +63,8 @@ namespace MiroVan.Model
         /// <param name="propeytyNames">属性名称列表</param>
         public bool ValidateProperties(params string[] propeytyNames)
         {
+            EnableValidate = true;
+
             var propertyInfos = _typeContent.GetPropertyInfos(_thisType);
 
             _validateProperties = new List<string>();
@@ -85,6 +87,7 @@ namespace MiroVan.Model
                     }
                 }
             }
+            EnableValidate = false;
             if (_validateProperties.Count > 0)
                 return false;
             return true;
