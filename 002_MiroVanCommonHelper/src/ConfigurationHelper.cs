@@ -291,7 +291,7 @@ namespace MiroVan.CommonHelper
         /// <summary>
         /// 刷新课件列表MessageToken
         /// </summary>
-        public static string RefreshCourseWareListToken => "RefreshListToken";
+        public static string RefreshCourseWareListToken => "RefreshCourseWareListToken";
 
         /// <summary>
         /// 刷新列表MessageToken

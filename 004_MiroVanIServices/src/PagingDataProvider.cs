@@ -88,12 +88,14 @@ namespace MiroVan.IServices
         {
             var currentPageCount = _pagingProviderInfo.DataContent.Count;
             _pagingProviderInfo.DataContent=new List<T>(currentPageCount);
+            _pagingProviderInfo.PageIndex = 0;
             var pageInfoResult = new BllResponseDataModel<object> {Success = true, Reason = "操作成功！"};
             while (_pagingProviderInfo.DataContent.Count < currentPageCount)
             {
                 var result = await GetServiceDataAsync(_otherParam);
                 if (result.Success)
                 {
+                    if (result.Result.Count == 0) break;
                     _pagingProviderInfo.DataContent.AddRange(result.Result);
                 }
                 else

@@ -98,6 +98,7 @@ namespace MiroVan.IServices
             }
             catch (Exception ex)
             {
+                result.Success = false;
                 result.Reason = ex.Message;
                 return result;
             }

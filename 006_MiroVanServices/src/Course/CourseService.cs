@@ -81,7 +81,7 @@ namespace MiroVan.Services.Course
             };
             if (response.Success)
             {
-                var students = Mapper.Map<List<StudentPanelItem>>(response.Result.ToObject<List<CourseStudentItemService>>());
+                var students = Mapper.Map<List<StudentPanelItem>>(response.Result["records"].ToObject<List<CourseStudentItemService>>());
                 student.Result = students;
             }
             return student;

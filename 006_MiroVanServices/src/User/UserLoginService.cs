@@ -176,7 +176,7 @@ namespace MiroVan.Services.User
         /// <param name="limitCount">限制数量</param>
         private void RemoveOverFlowInfo(XmlNode rootNode, XmlNodeList nodeList, int limitCount)
         {
-            if (nodeList == null || nodeList.Count <= 0 || nodeList.Count <= limitCount) return;
+            if (nodeList == null || nodeList.Count <= 0 || nodeList.Count < limitCount) return;
             for (int i = nodeList.Count - 1; i >= limitCount - 1; i--)
             {
                 rootNode.RemoveChild(nodeList[i]);

@@ -33,7 +33,7 @@ namespace MiroVan.Services.User
             {
                 new KeyValuePair<string, string>("phone", userRegister.Account),
                 new KeyValuePair<string, string>("password", userRegister.Password),
-                new KeyValuePair<string, string>("confirmPassword", userRegister.Password),
+                new KeyValuePair<string, string>("confirmPassword", userRegister.ComfirePwd),
                 new KeyValuePair<string, string>("ticketNo", userRegister.ValidateCode),
                 new KeyValuePair<string, string>("type", ((int) (CommonHelper.UserAccountType.Teacher)).ToString())
             };

@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using MiroVan.IServices.Comment;
+using MiroVan.IServices.Course;
+using MiroVan.Model.CommentManager;
+using MiroVan.Services.PagingStrategy;
+using Xunit;
+using static MiroVan.Tests.ApiHost;
+
+namespace MiroVan.Tests
+{
+    public class CommentTests
+    {
+        [Fact]
+        public async Task CommentListsRepliesDeletionsAndNewComments()
+        {
+            await LogIn(Teacher, TeacherPassword);
+            var comments = Resolve<ICommentService>();
+            var courses = Resolve<ICourseService>();
+            var fromStudents = await Page<StudentToMeCommentModel>(new StudentToMeCommentPaging(), 1, 10);
+            Assert.Equal(new[] { "c2", "c1" }, fromStudents.Select(c => c.Id));
+            Assert.Equal("小刚", fromStudents[0].UserName);
+            Assert.Equal(new[] { "c3" }, (await Page<StudentToMeCommentModel>(new ParentsToMeCommentPaging(), 1, 10)).Select(c => c.Id));
+            Assert.Equal(new[] { "c5", "c4" }, (await Page<MeToStudentCommentModel>(new MeToStudentCommentPaging(), 1, 10)).Select(c => c.Id));
+
+            Assert.True((await comments.ReplyComment("c2", "谢谢你的反馈")).Success);
+            Assert.True((await comments.DeleteReplyComment("c1")).Success);
+            fromStudents = await Page<StudentToMeCommentModel>(new StudentToMeCommentPaging(), 1, 10);
+            Assert.Equal(new[] { "谢谢你的反馈", null }, fromStudents.Select(c => c.ReplyContent));
+            Assert.True((await comments.DeleteComment("c3")).Success);
+            Assert.Empty(await Page<StudentToMeCommentModel>(new ParentsToMeCommentPaging(), 1, 10));
+
+            Assert.True((await courses.CommentStudent("k2", "s3", "进步明显")).Success);
+            Assert.True((await comments.MutilCommentStudent("k3", "下周实验考核", new List<string> { "s1", "s3" })).Success);
+            Assert.False((await comments.MutilCommentStudent("k3", "下周实验考核", new List<string> { "s2" })).Success);
+            var mine = await Page<MeToStudentCommentModel>(new MeToStudentCommentPaging(), 1, 10);
+            Assert.Equal(5, mine.Count);
+            Assert.Equal(2, mine.Count(c => c.CommentContent == "下周实验考核"));
+
+            await LogIn(Student, StudentPassword);
+            Assert.True((await courses.StudentCommentTeacher("k3", "实验课很好", 5)).Success);
+            await LogIn(Teacher, TeacherPassword);
+            var newest = (await Page<StudentToMeCommentModel>(new StudentToMeCommentPaging(), 1, 10)).First();
+            Assert.Equal("实验课很好", newest.CommentContent);
+            Assert.Equal(5, newest.CommentStar);
+        }
+    }
+}
