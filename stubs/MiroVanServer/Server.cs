@@ -111,6 +111,11 @@ namespace MiroVanServer
                 status = e.Status;
                 body = new JObject { ["success"] = false, ["reason"] = e.Message, ["errorCode"] = e.Code };
             }
+            catch (Exception e)
+            {
+                status = 500;
+                body = new JObject { ["success"] = false, ["reason"] = e.Message, ["errorCode"] = "10500" };
+            }
             var bytes = Encoding.UTF8.GetBytes(body.ToString(Formatting.None));
             context.Response.StatusCode = status;
             context.Response.ContentType = "application/json; charset=utf-8";
@@ -257,7 +262,7 @@ namespace MiroVanServer
                 {
                     ["teacherName"] = Name(c.User),
                     ["studentUpload"] = new JArray(h["studentUpload"].Select(u => With((JObject)u, new JObject
-                        { ["studentName"] = Name(Find("users", S(u["studentId"]))), ["avatar"] = Find("users", S(u["studentId"]))["avatar"], ["workInfoId"] = h["id"] })))
+                        { ["studentName"] = Name(Find("users", S(u["studentId"]))), ["avatar"] = Find("users", S(u["studentId"]))?["avatar"], ["workInfoId"] = h["id"] })))
                 })), c),
             ["/api/v1.0/courseWork/insertOrUpdateCourseWork"] = c =>
             {
