@@ -22,7 +22,7 @@ namespace MiroVan.Teacher.Hepler
     /// <summary>
     /// Messenger助手类
     /// </summary>
-    public class MessengerHelper
+    public static class MessengerHelper
     {
         /// <summary>
         /// 登记进度对话框Messenger
@@ -191,16 +191,24 @@ namespace MiroVan.Teacher.Hepler
         /// <param name="action"></param>
         public static void MessengerRegister(FrameworkElement window, string token, Action<MessengerTransmissionModel> action)
         {
+            MessengerRegister<MessengerTransmissionModel>(window, token, action);
+        }
+
+        /// <summary>
+        /// 登记Messenger（消息类型为 T）
+        /// </summary>
+        public static void MessengerRegister<T>(this FrameworkElement window, string token, Action<T> action)
+        {
             // Accepts any FrameworkElement, so pages can use it too. A null action makes each
             // message a no-op.
             window.Loaded += (sender, args) =>
             {
-                Messenger.Default.Register<MessengerTransmissionModel>(window, token, (model) =>
+                Messenger.Default.Register<T>(window, token, (model) =>
                 {
                     action?.Invoke(model);
                 });
             };
-            window.Unloaded += (sender, args) => { Messenger.Default.Unregister<MessengerTransmissionModel>(window, token); };
+            window.Unloaded += (sender, args) => { Messenger.Default.Unregister<T>(window, token); };
         }
 
         /// <summary>

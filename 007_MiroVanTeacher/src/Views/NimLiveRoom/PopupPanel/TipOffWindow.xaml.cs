@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using MiroVan.CommonHelper;
 using MiroVan.CommonHelper.ExceptionHandler;
-using MiroVan.CommonHelper.Helper;
 using MiroVan.Teacher.Hepler;
 using MiroVan.ViewModel.NimLiveRoom.PopupPanel;
 
