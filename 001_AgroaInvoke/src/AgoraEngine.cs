@@ -131,7 +131,7 @@ namespace AgroaInvoke
         /// <summary>
         /// 设置直播场景下的用户角色，如主播还是观众
         /// </summary>
-        public int SetClientRole(CLIENT_ROLE_TYPE role, string permissionKey)
+        public int SetClientRole(CLIENT_ROLE_TYPE role, string permissionKey = null)
         {
             return CallSetClientRole(_rtcEngine, role, permissionKey);
         }

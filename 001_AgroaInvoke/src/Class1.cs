@@ -101,6 +101,9 @@ namespace AgroaInvoke
         RenderMode_Hidden = 1,
         RenderMode_Fit = 2,
         RenderMode_Adaptive = 3,
+        RENDER_MODE_FIT = RenderMode_Fit,
+        Fit = RenderMode_Fit,
+        Adaptive = RenderMode_Adaptive,
     };
     public enum USER_OFFLINE_REASON_TYPE {
         /** User off-line reason 0: User quit the call by calling the leaveChannel method.

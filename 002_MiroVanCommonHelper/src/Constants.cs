@@ -35,7 +35,19 @@ namespace MiroVan.CommonHelper
         TopLeft = 0,
         TopRight = 1,
         BottomLeft = 2,
-        BottomRight = 3
+        BottomRight = 3,
+        One = TopLeft,
+        Two = TopRight,
+        Three = BottomLeft,
+        Four = BottomRight,
+        FirstPerson = One,
+        Presidel = Two,
+        Back = Three,
+        Bird = Four,
+        Centre = One,
+        LeftBottom = Two,
+        RightBottom = Three,
+        LeftTop = Four
     }
 
     public enum CourseDetailState
@@ -54,7 +66,8 @@ namespace MiroVan.CommonHelper
         NOTSTARTED = WaitToCourse,
         DOING = InCourse,
         ENDED = EndOfCourse,
-        UNKNOWN = Other
+        UNKNOWN = Other,
+        GoingToStart = WaitToCourse
     }
 
     public enum CourseStatus
@@ -65,20 +78,26 @@ namespace MiroVan.CommonHelper
         SpecialStatus = 3,
         Absent = 4,
         SystemProcessing = 5,
-        Present = Coursing
+        Present = Coursing,
+        Over = CourseEnd
     }
 
     public enum DetectionProcess
     {
         InternetDetection = 0,
         HeadsetDetection = 1,
-        CameraDetection = 2
+        CameraDetection = 2,
+        InternetDetectionProcess = InternetDetection,
+        HeadsetDetectionProcess = HeadsetDetection,
+        CameraDetectionProcess = CameraDetection
     }
 
     public enum DownLoadChoosed
     {
         DownLoaded = 0,
-        DownLoading = 1
+        DownLoading = 1,
+        IsDownLoaded = DownLoaded,
+        IsDownLoading = DownLoading
     }
 
     /// <summary>
@@ -104,7 +123,16 @@ namespace MiroVan.CommonHelper
         Uploaded = 2,
         DownLoading = 3,
         DownLoaded = 4,
-        WhatEverFailed = 5
+        WhatEverFailed = 5,
+        Transcoding = TransCoding,
+        ReadyDownLoad = Uploaded,
+        ReadyUse = DownLoaded,
+        Error = WhatEverFailed,
+        Complete = DownLoading,
+        WaitForUpload = Uploading,
+        WaitForDownload = Uploaded,
+        WaitForReUpload = WhatEverFailed,
+        Finish = DownLoaded
     }
 
     public enum LiveType
@@ -126,7 +154,11 @@ namespace MiroVan.CommonHelper
     {
         SuperVip = 0,
         Vip = 1,
-        Normal = 2
+        Normal = 2,
+        OneByOne = SuperVip,
+        SpecificationLessThenThree = Vip,
+        SpecificationGreaterThanThree = Normal,
+        WatchVedioLive = Normal
     }
 
     public enum PagingType
@@ -134,7 +166,16 @@ namespace MiroVan.CommonHelper
         FirstPage = 0,
         LastPage = 1,
         NextPage = 2,
-        FinalPage = 3
+        FinalPage = 3,
+        First = FirstPage,
+        Refresh = FirstPage,
+        Last = LastPage,
+        Up = LastPage,
+        BackPage = LastPage,
+        Next = NextPage,
+        Down = NextPage,
+        Final = FinalPage,
+        GotoLastPage = FinalPage
     }
 
     /// <summary>
@@ -146,7 +187,13 @@ namespace MiroVan.CommonHelper
         Start = 0,
         End = 1,
         Canceled = 2,
-        Exception = 3
+        Exception = 3,
+        Begin = Start,
+        Endding = End,
+        Finish = End,
+        Error = Exception,
+        ApplicationError = Exception,
+        None = Exception
     }
 
     /// <summary>
@@ -182,7 +229,12 @@ namespace MiroVan.CommonHelper
         FirstLevel = 1,
         SecondLevel = 2,
         ThirdLevel = 3,
-        ForthLevel = 4
+        ForthLevel = 4,
+        TitleBarLevel = FirstLevel,
+        LEVEL_2 = FirstLevel,
+        Level2 = FirstLevel,
+        Second = SecondLevel,
+        SubTitleBarLevel = ThirdLevel
     }
 
     public enum TakeClassType
@@ -216,7 +268,9 @@ namespace MiroVan.CommonHelper
         Swearing = 1,
         FrequentTakeCall = 2,
         IrresponsibleAttitudeFrivolous = 3,
-        Others = 99
+        Others = 99,
+        None = NotChoosing,
+        Other = Others
     }
 
     public enum TrialType
@@ -241,7 +295,8 @@ namespace MiroVan.CommonHelper
         Student = 0,
         Teacher = 1,
         Agency = 2,
-        t = Teacher
+        t = Teacher,
+        InnerClient = 3
     }
 
     /// <summary>

@@ -8,8 +8,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using MiroVan.CommonHelper;
 using MiroVan.CommonHelper.ExceptionHandler;
-using MiroVan.CommonHelper.ExceptionHandler.Exceptions;
-using MiroVan.CommonHelper.Helper;
 using MiroVan.IServices;
 using MiroVan.IServices.Comment;
 using MiroVan.Model;

@@ -6,8 +6,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using MiroVan.CommonHelper;
 using MiroVan.CommonHelper.ExceptionHandler;
-using MiroVan.CommonHelper.ExceptionHandler.Exceptions;
-using MiroVan.CommonHelper.Helper;
 using MiroVan.IServices.Comment;
 using MiroVan.Model;
 using MiroVan.Model.CommentManager;

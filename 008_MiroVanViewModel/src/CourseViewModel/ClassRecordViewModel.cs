@@ -18,9 +18,6 @@ namespace MiroVan.ViewModel.CourseViewModel
     using UserControl;
     using System.Windows.Input;
     using System.Windows;
-    using Helper;
-    using CommonHelper.ControlHelpers;
-    using CommonHelper.ViewModelHelper;
     using ViewModel.ViewModelHelper;
 
     /// <summary>

@@ -11,7 +11,6 @@ using CourseDetailCache = MiroVan.IServices.CourseDetailCache;
 namespace MiroVan.ViewModel.CourseViewModel
 {
     using CommonHelper;
-    using Helper;
     using System.Windows;
 
     /// <summary>

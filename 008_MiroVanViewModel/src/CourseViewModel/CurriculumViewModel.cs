@@ -28,7 +28,6 @@ using MiroVan.Model.Course;
 using MiroVan.ViewModel.NimLiveRoom;
 using MiroVan.ViewModel.UserControl;
 using MiroVan.ViewModel.ViewModelHelper;
-using MiroVan.ViewModel.ViewModelHelper.LiveRoomHelper;
 
 namespace MiroVan.ViewModel.CourseViewModel
 {

@@ -15,7 +15,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using AagoraInvoke;
 using AgroaInvoke;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;

@@ -6,6 +6,7 @@ namespace MiroVan.ViewModel.NimLiveRoom
         FileStartUpload,
         FileUploadSuccess,
         FileUploadFailed,
-        WordToPdfError
+        WordToPdfError,
+        TypeError = FileSuffixError
     }
 }

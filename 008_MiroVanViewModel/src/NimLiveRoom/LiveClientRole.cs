@@ -4,6 +4,9 @@ namespace MiroVan.ViewModel.NimLiveRoom
     {
         Anchor,
         CanCommunication,
-        Audience
+        Audience,
+        Host = Anchor,
+        HostByOne = CanCommunication,
+        Player = Audience
     }
 }

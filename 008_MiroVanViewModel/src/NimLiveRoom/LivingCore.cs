@@ -491,7 +491,7 @@ namespace MiroVan.ViewModel.NimLiveRoom
             return VChatAPI.ChatControl(channelId, type);
         }
 
-        public static void SetMemberInBlackList(string uid, bool add, bool audio, nim_vchat_opt_cb_func cb)
+        public static void SetMemberInBlackList(string uid, bool add, bool audio, nim_vchat_opt_cb_func cb = null)
         {
             VChatAPI.SetMemberInBlackList(uid, add, audio, null, cb);
         }

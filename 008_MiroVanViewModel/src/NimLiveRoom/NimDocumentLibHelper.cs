@@ -572,20 +572,4 @@ namespace MiroVan.ViewModel.NimLiveRoom
         }
     }
 
-
-    public enum FileUploadResponseCode
-    {
-        /// <summary>
-        /// 文件开始上传
-        /// </summary>
-        FileStartUpload,
-        /// <summary>
-        /// 文件后缀错误
-        /// </summary>
-        FileSuffixError,
-        /// <summary>
-        /// word类文件转pdf
-        /// </summary>
-        WordToPdfError,
-    }
 }

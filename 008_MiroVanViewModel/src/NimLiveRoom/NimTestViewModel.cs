@@ -24,7 +24,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using NIM;
-using NIM.DeviceAPI;
 using NIM.NIMRts;
 using NIMChatRoom;
 using Newtonsoft.Json;

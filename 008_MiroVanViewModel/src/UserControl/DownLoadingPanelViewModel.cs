@@ -1,6 +1,4 @@
 using System;
-using System.Core.MVVM;
-using System.Core.MVVM.ServicesContainer;
 using System.Threading.Tasks;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -8,9 +6,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using MiroVan.CommonHelper;
 using MiroVan.CommonHelper.FileOperator.FilDownLoad;
-using MiroVan.IServices.File;
-using MiroVan.IServices.LocalInfo;
-using MiroVan.IServices.LocalInfo.Models;
 using MiroVan.Model;
 using MiroVan.Model.DownLoad;
 

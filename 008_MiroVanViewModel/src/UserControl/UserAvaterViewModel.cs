@@ -6,7 +6,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using NIM;
-using NIM.DeviceAPI;
 using Newtonsoft.Json;
 using NIMChatRoom;
 using MiroVan.CommonHelper;

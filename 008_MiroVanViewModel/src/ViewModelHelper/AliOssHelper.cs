@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Aliyun.OSS;
 using MiroVan.CommonHelper.AsyncHelp;
 using MiroVan.CommonHelper.ExceptionHandler;
-using MiroVan.IServices.Information;
 using MiroVan.Model.Base;
 using MiroVan.IServices.Base;
 using MiroVan.Infrastructure.DI;

@@ -87,7 +87,7 @@ namespace MiroVan.ViewModel.ViewModelHelper
         }
 
         public static async Task Wrapper<TResult>(Func<Task<BllResponseDataModel<TResult>>> func,
-            Action<BllResponseDataModel<TResult>> continueAction, string messengerToken = "", string title = "", string message = "")
+            Action<BllResponseDataModel<TResult>> continueAction = null, string messengerToken = "", string title = "", string message = "")
         {
             var transmissionModel = new MessengerTransmissionModel();
             try

@@ -14,9 +14,9 @@ using Size = System.Drawing.Size;
 
 namespace MiroVan.ViewModel.ViewModelHelper
 {
-    public class Compatibility
+    public static class Compatibility
     {
-        public static BitmapImage BitmapToBitmapImage(Bitmap img)
+        public static BitmapImage BitmapToBitmapImage(this Bitmap img)
         {
             BitmapImage bmpImage = new BitmapImage();
             bmpImage.BeginInit();

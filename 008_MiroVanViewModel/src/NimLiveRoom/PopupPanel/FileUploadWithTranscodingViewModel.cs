@@ -258,7 +258,7 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
         /// ArgumentOutOfRangeException. The Uploaded, DownLoaded and Error paths read docTransInfo,
         /// and DownLoaded also reads fileSaveInfo.
         /// </summary>
-        public FileUploadWithTranscodingViewModel(string classId, LiveRoomFilePanelState state, FileSaveInfo fileSaveInfo, DocTransInfo docTransInfo)
+        public FileUploadWithTranscodingViewModel(string classId, LiveRoomFilePanelState state, FileSaveInfo fileSaveInfo = null, DocTransInfo docTransInfo = null)
         {
             _classId = classId;
             Id = string.Format("key_{0:N}", Guid.NewGuid());

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GalaSoft.MvvmLight;
 using NIM;
-using NIM.DeviceAPI;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 

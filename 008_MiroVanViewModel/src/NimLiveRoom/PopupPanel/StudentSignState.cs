@@ -4,6 +4,9 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
     {
         Siging,
         Signed,
-        NotSign
+        NotSign,
+        NotBegin = Siging,
+        Know = Signed,
+        UnKnow = NotSign
     }
 }

@@ -6,7 +6,6 @@ using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using MiroVan.CommonHelper;
 using MiroVan.CommonHelper.ExceptionHandler;
-using MiroVan.Model.NimLiveRoom.Request;
 using MiroVan.ViewModel.NimLiveRoom.Request;
 
 namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel

@@ -4,6 +4,9 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
     {
         ReadyToStart,
         Siging,
-        End
+        End,
+        UnSigned = ReadyToStart,
+        Signing = Siging,
+        Signed = End
     }
 }

@@ -9,7 +9,6 @@ using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using MiroVan.CommonHelper;
 using MiroVan.CommonHelper.ExceptionHandler;
-using MiroVan.Model.NimLiveRoom.Request;
 using MiroVan.Model.User;
 using MiroVan.ViewModel.NimLiveRoom.Request;
 using MiroVan.ViewModel.ViewModelHelper;

@@ -1,4 +1,3 @@
-using CommonHelper;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
@@ -7,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using MiroVan.CommonHelper;
 using MiroVan.CommonHelper.ExceptionHandler;
-using MiroVan.Services.Url;
 using MiroVan.Model;
 
 namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel

@@ -1,4 +1,4 @@
-using NIM.ClientAPI;
+using static NIM.ClientAPI;
 using System;
 
 namespace MiroVan.ViewModel.NimLiveRoom.Request

@@ -13,6 +13,9 @@ namespace MiroVan.ViewModel.NimLiveRoom.Request
         WhiteboardAuthority,
         WhiteboardLoseAuthority,
         AudioMute,
-        CancelAudioMute
+        CancelAudioMute,
+        Text = PlainText,
+        UserMuted = AudioMute,
+        UserCancelMuted = CancelAudioMute
     }
 }
