@@ -27,7 +27,9 @@ namespace MiroVan.CommonHelper
         Small = 0,
         Medium = 1,
         Big = 2,
-        Custom = 3
+        Custom = 3,
+        Samll = Small,
+        Size = Custom
     }
 
     public enum CameraPosition
@@ -221,6 +223,36 @@ namespace MiroVan.CommonHelper
         Setting = 16,
         Sign = 17,
         CourseWareUpload = 18,
+        Eraser = 19,
+        Line = 20,
+        Shape = 21,
+        Ball = 22,
+        Pencil = 23,
+        Ink = 24,
+        Unsreenable = 25,
+        TestMemory = 26,
+        TestReDraw = 27,
+        Rect = Rectangle,
+        Circle = Ellipse,
+        Text = TextArea,
+        Zimu = TextArea,
+        Special = TextArea,
+        Mosaic = Eraser,
+        PointerBrush = Pointer,
+        ClearScreen = Clear,
+        Image = File,
+        SaveDeskTopPicture = ScreenShot,
+        Courseware = CourseWareUpload,
+        DrawLine = Pen,
+        DrawRectangle = Rectangle,
+        DrawEllipse = Ellipse,
+        DrawTextArea = TextArea,
+        DrawiArrowLine = ArrowLine,
+        DrawImage = File,
+        SyncMyDataInvoke = SyncRequest,
+        AsyncData = Sync,
+        StartAsyncUserData = SyncPreper,
+        AsyncMyDataCompleted = SyncComplete
     }
 
     public enum SiteMapLevelType
@@ -240,7 +272,8 @@ namespace MiroVan.CommonHelper
     public enum TakeClassType
     {
         FormalCourse = 0,
-        AuditionCourse = 1
+        AuditionCourse = 1,
+        HourseCourse = 2
     }
 
     public enum TeacherCerficateType
@@ -296,7 +329,8 @@ namespace MiroVan.CommonHelper
         Teacher = 1,
         Agency = 2,
         t = Teacher,
-        InnerClient = 3
+        InnerClient = 3,
+        OnlineTeacher = Teacher
     }
 
     /// <summary>
