@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Reflection.Emit;
 using MiroVan.CommonHelper;
 using MiroVan.Infrastructure;
 using Xunit;
@@ -17,6 +18,7 @@ namespace MiroVan.Tests
     {
         private static readonly object Gate = new object();
         private static bool _started;
+        private static Assembly _presentationCore;
 
         public static string WorkDir { get; private set; }
 
@@ -39,6 +41,16 @@ namespace MiroVan.Tests
                 var baseDir = AppDomain.CurrentDomain.BaseDirectory;
                 File.Copy(Path.Combine(baseDir, "Config", "emojis.json"), baseDir + @"Config\emojis.json", true);
                 Environment.CurrentDirectory = WorkDir;
+                // Mono has no PresentationCore. LivingCore declares an event of its BitmapImage (local
+                // video frames, which the NIM stand-in never sends): an empty type of that name lets it load.
+                AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
+                {
+                    if (!e.Name.StartsWith("PresentationCore,")) return null;
+                    if (_presentationCore != null) return _presentationCore;
+                    var assembly = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("PresentationCore"), AssemblyBuilderAccess.Run);
+                    assembly.DefineDynamicModule("PresentationCore").DefineType("System.Windows.Media.Imaging.BitmapImage", TypeAttributes.Public).CreateType();
+                    return _presentationCore = assembly;
+                };
                 ApplicationStart.OnStart();
                 _started = true;
             }

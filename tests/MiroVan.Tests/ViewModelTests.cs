@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Reflection.Emit;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Messaging;
@@ -22,24 +20,6 @@ namespace MiroVan.Tests
 {
     public class ViewModelTests
     {
-        private static Assembly _presentationCore;
-
-        /// <summary>
-        /// Mono has no PresentationCore. LivingCore declares an event of its BitmapImage (local video
-        /// frames, which the NIM stand-in never sends), so an empty type of that name lets the class load.
-        /// </summary>
-        static ViewModelTests()
-        {
-            AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
-            {
-                if (!e.Name.StartsWith("PresentationCore,")) return null;
-                if (_presentationCore != null) return _presentationCore;
-                var assembly = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("PresentationCore"), AssemblyBuilderAccess.Run);
-                assembly.DefineDynamicModule("PresentationCore").DefineType("System.Windows.Media.Imaging.BitmapImage", TypeAttributes.Public).CreateType();
-                return _presentationCore = assembly;
-            };
-        }
-
         private static async Task Until(Func<bool> condition)
         {
             for (var i = 0; i < 100 && !condition(); i++) await Task.Delay(100);
