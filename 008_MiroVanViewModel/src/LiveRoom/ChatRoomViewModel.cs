@@ -48,8 +48,8 @@ namespace MiroVan.ViewModel.LiveRoom
               
             });
       
-            // This runs after the callbacks are set and only fills _userInfoModel, which the
-            // login-success callback later passes to SetAttr.
+            // This runs after the callbacks are set: it fills _userInfoModel, which the
+            // login-success callback passes to SetAttr before joining the channel, and logs in.
             LoginAndJoinChannel();
 
         }
@@ -65,6 +65,7 @@ namespace MiroVan.ViewModel.LiveRoom
                 AgoraUid = "0",
                 UserType = UserAccountType.Teacher
             };
+            EngineProvider.AgoraSignalEngine.Login(_userInfoModel.AgoraUid, string.Empty);
 
         }
 
