@@ -571,6 +571,7 @@ namespace MiroVan.ViewModel.LiveRoom
             // TryUpdate writes only if the handle still holds 0, so a concurrent bind of the same
             // handle is not overwritten.
             _remoteViewHandler.TryUpdate(blankViewHander.Key, uid, _defaultUserId);
+            foreach (var view in VedioViewModels.Where(s => s.ViewPointer == blankViewHander.Key)) view.Uid = uid;
             OnUserJoinedNotify(blankViewHander.Key, uid);
         }
 
@@ -639,6 +640,7 @@ namespace MiroVan.ViewModel.LiveRoom
 
         private void AgoraJoinChannel()
         {
+            EngineProvider.AgoraEngine.JoinChannel(null, _dynamicKeyModel.ChannlName, null, 0);
         }
 
         private void AgoraLeaveChannel()

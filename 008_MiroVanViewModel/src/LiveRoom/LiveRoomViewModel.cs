@@ -303,8 +303,9 @@ namespace MiroVan.ViewModel.LiveRoom
         }
 
         /// <summary>
-        /// Throws if the constructor produced no engine. While _isInitiazed is false it initializes
-        /// the engine and applies a preset video profile followed by a custom one. It then
+        /// Throws if the constructor produced no engine. While _isInitiazed is false it gets the
+        /// lesson's data (EngineProvider.ReadyToOpenClass), keeps the user id, initializes the
+        /// engine and applies a preset video profile followed by a custom one. It then
         /// registers the camera panes as free and installs the callbacks, which are set up nowhere
         /// else.
         /// </summary>
@@ -319,6 +320,7 @@ namespace MiroVan.ViewModel.LiveRoom
             {
                 //获取动态Key与appSring
                 await GetDynamicKeyModel();
+                _currentUserId = currentUserId;
                 _agroaEngine.Initialize();
                 _agroaEngine.SetVideoProfile(_resolution, false);
                 _agroaEngine.SetVideoProfileEx(1920, 1080, 15, 900);
@@ -517,7 +519,7 @@ namespace MiroVan.ViewModel.LiveRoom
         }
         /// <summary>
         /// Toggles the channel state. Joining sets a communication channel profile and the stored
-        /// role, and leaving calls LeaveChannel. In both cases the flag and the button label flip.
+        /// role and joins the lesson's channel, and leaving calls LeaveChannel. In both cases the flag and the button label flip.
         /// </summary>
         private void JoinChannelAction()
         {
@@ -526,6 +528,7 @@ namespace MiroVan.ViewModel.LiveRoom
                 CHANNEL_PROFILE_TYPE type = CHANNEL_PROFILE_TYPE.CHANNEL_PROFILE_COMMUNICATION;
                 _agroaEngine.SetChannelProfile(type);
                 _agroaEngine.SetClientRole(_clientRoleType,string.Empty);
+                _agroaEngine.JoinChannel(null, DynamicKeyModel.ChannlName, null, _currentUserId);
                 _isJoinChannel = !_isJoinChannel;
                 ButtonContent = @"离开频道";
             }
@@ -539,6 +542,8 @@ namespace MiroVan.ViewModel.LiveRoom
 
         private async Task GetDynamicKeyModel()
         {
+            await EngineProvider.ReadyToOpenClass(ViewModelHelper.ParameterTransmissionHelper.GetParameter<string>("takeClassLogId"), TakeClassType.FormalCourse);
+            DynamicKeyModel = EngineProvider.DynamicKeyModel;
         }
 
         /// <summary>
