@@ -140,11 +140,11 @@ namespace MiroVan.ViewModel.NimLiveRoom
         public void InitChatRoomSdk()
         {
             LivingCore.InitChatRoom();
-            LivingCore.GetChatRoomAuth(_roomId, Cb);
             LivingCore.SetLoginCallBack(LoginCallBack);
             LivingCore.SetChatExitCallBack(ExitChatRoomCallBack);
             LivingCore.SetSendMessageCallBack(SendMessageCallBack);
             LivingCore.SetRecivedMessagedCallBack(ReciveMessageCallBack);
+            LivingCore.GetChatRoomAuth(_roomId, Cb);
         }
         #endregion
 

@@ -35,7 +35,7 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
             get { return _selectedPlayDevice; }
             set
             {
-                if (_selectedPlayDevice.Equals(value) || string.IsNullOrEmpty(value))
+                if (_selectedPlayDevice == value || string.IsNullOrEmpty(value))
                     return;
 
                 _selectedPlayDevice = value;
@@ -81,7 +81,7 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
             get { return _selectedMicDevice; }
             set
             {
-                if (_selectedMicDevice.Equals(value) || string.IsNullOrEmpty(value))
+                if (_selectedMicDevice == value || string.IsNullOrEmpty(value))
                     return;
 
                 _selectedMicDevice = value;
@@ -126,7 +126,7 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
             get { return _selectedCameraDevice; }
             set
             {
-                if (_selectedCameraDevice.Equals(value) || string.IsNullOrEmpty(value))
+                if (_selectedCameraDevice == value || string.IsNullOrEmpty(value))
                     return;
 
                 _selectedCameraDevice = value;
