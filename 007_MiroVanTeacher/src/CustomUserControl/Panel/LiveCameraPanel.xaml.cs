@@ -19,11 +19,11 @@ namespace MiroVan.Teacher.CustomUserControl.Panel {
                 case NimLiveType.Normal:
                     OneCamera.SetDataContext(_liveCameraViewModel.UserAvaterViewModels[CameraPosition.One]);
                     break;
-                case NimLiveType.Vip:
+                case NimLiveType.SuperVip:
                     LeftCamera.SetDataContext(_liveCameraViewModel.UserAvaterViewModels[CameraPosition.One]);
                     RightCamera.SetDataContext(_liveCameraViewModel.UserAvaterViewModels[CameraPosition.Two]);
                     break;
-                case NimLiveType.SuperVip:
+                case NimLiveType.Vip:
                     TopLeftCamera.SetDataContext(_liveCameraViewModel.UserAvaterViewModels[CameraPosition.One]);
                     TopRightCamera.SetDataContext(_liveCameraViewModel.UserAvaterViewModels[CameraPosition.Two]);
                     ButtomLeftCamera.SetDataContext(_liveCameraViewModel.UserAvaterViewModels[CameraPosition.Three]);
