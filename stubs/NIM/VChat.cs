@@ -1,9 +1,12 @@
 // Plain stand-in for the NIM SDK's video chat (VChatAPI), its devices (DeviceAPI) and the
 // whiteboard data channel (NIM.NIMRts.RtsAPI), which need the vendor's native libraries, media
 // servers and real devices. Rooms are created and joined, devices start and the whiteboard
-// connects with the codes the callers treat as success; no media or whiteboard data flows.
+// connects with the codes the callers treat as success; the started camera delivers blank frames
+// to the capture callback; no other media or whiteboard data flows.
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using System.Threading;
 
 namespace NIM
 {
@@ -104,17 +107,43 @@ namespace NIM
         public static byte AudioPlayVolumn { get; set; } = 255;
         public static bool AudioCaptureAutoVolumn { get; set; }
 
+        private static VideoDataHandler _videoCapture;
+        private static volatile bool _cameraOn;
+
         /// <summary>One default device of each type.</summary>
         public static NIMDeviceInfoList GetDeviceList(NIMDeviceType type) =>
-            new NIMDeviceInfoList { DeviceList = new List<NIMDeviceInfo> { new NIMDeviceInfo { Name = "Default " + type.ToString().Substring(15), Path = "" } } };
+            new NIMDeviceInfoList { DeviceList = new List<NIMDeviceInfo> { new NIMDeviceInfo { Name = "Default " + type.ToString().Substring(14), Path = "" } } };
 
-        public static void StartDevice(NIMDeviceType type, string path, uint fps, string jsonExtension, StartDeviceResultHandler cb) =>
+        public static void StartDevice(NIMDeviceType type, string path, uint fps, string jsonExtension, StartDeviceResultHandler cb)
+        {
+            if (type == NIMDeviceType.kNIMDeviceTypeVideo && !_cameraOn)
+            {
+                _cameraOn = true;
+                new Thread(Capture) { IsBackground = true }.Start();
+            }
             ClientAPI.Later(() => cb?.Invoke(type, true));
+        }
 
-        public static void EndDevice(NIMDeviceType type) { }
+        public static void EndDevice(NIMDeviceType type)
+        {
+            if (type == NIMDeviceType.kNIMDeviceTypeVideo) _cameraOn = false;
+        }
+
+        /// <summary>The started camera: a blank 640x480 32-bit frame ten times a second, on its own thread.</summary>
+        private static void Capture()
+        {
+            const int width = 640, height = 480;
+            var frame = GCHandle.Alloc(new byte[width * height * 4], GCHandleType.Pinned);
+            while (_cameraOn)
+            {
+                _videoCapture?.Invoke((ulong)Environment.TickCount, frame.AddrOfPinnedObject(), width * height * 4, width, height, "");
+                Thread.Sleep(100);
+            }
+            frame.Free();
+        }
         public static void StartExtendCamera(string id, string path, uint fps, string jsonExtension, StartDeviceResultHandler cb) => StartDevice(NIMDeviceType.kNIMDeviceTypeVideo, path, fps, jsonExtension, cb);
         public static void StopExtendCamera(string id) { }
-        public static void SetVideoCaptureDataCb(VideoDataHandler cb, NIMVChatCustomVideoJsonEx option) { }
+        public static void SetVideoCaptureDataCb(VideoDataHandler cb, NIMVChatCustomVideoJsonEx option) => _videoCapture = cb;
         public static void SetVideoReceiveDataCb(VideoDataHandler cb, NIMVChatCustomVideoJsonEx option) { }
         public static void SetAudioCaptureDataCb(AudioDataHandler cb, NIMVChatCustomAudioJsonEx option) { }
         public static void SetAudioReceiveDataCb(AudioDataHandler cb, NIMVChatCustomAudioJsonEx option) { }

@@ -132,6 +132,7 @@ namespace MiroVan.ViewModel.NimLiveRoom
                 DocumentDowloadList = DocumentDowloadList.Where(s => !string.IsNullOrEmpty(s.CourseId) && s.CourseId.Equals(ClassId, StringComparison.OrdinalIgnoreCase)).ToList();
             }
 
+            _isEnd = false;
             DomentHelper.GetTransitionDocumentList("", _maxRecordNumber, GetDocumentCallBack);
         }
 
