@@ -14,7 +14,7 @@ namespace MiroVan.Tests
     /// Downloads from an HTTP server on 127.0.0.1 that sends the first part of a file at once and
     /// the rest only when the test lets it (honouring Range, as a resumed download asks).
     /// </summary>
-    public class DownloadTests : IDisposable
+    public partial class DownloadTests : IDisposable
     {
         private const string Prefix = "http://127.0.0.1:18081/";
         private static readonly byte[] Content = Enumerable.Range(0, 200 * 1024).Select(i => (byte)(i % 251)).ToArray();

@@ -95,6 +95,8 @@ namespace MiroVan.ViewModel.DownLoad
         /// <param name="index"></param>
         private void TitleBarChoosed(DownLoadChoosed index)
         {
+            // The choice is kept, so the centre opens on this tab next time.
+            Application.Current.Properties[ConfigurationHelper.DownloadState] = (int)index;
             // Values other than the two handled members change nothing, which keeps the previous
             // selection and frame.
             switch (index)

@@ -43,8 +43,8 @@ namespace MiroVan.ViewModel.DownLoad
 			//搜索命令
 			SearchCommand = new RelayCommand(async () => await SearchCommandAction());
 
-			FileDownLoadCore.GetCurrentAsyncs().Result.OnAnyFileDownLoadCompletedEvent +=
-				(sender, args) => Application.Current.Dispatcher.Invoke(async () => await PagingViewModel.RefreshUi(PagingViewModel.PagingInfo.TotalPageCount, true));
+			FileDownLoadCore.GetCurrentAsyncs().ContinueWith(core => core.Result.OnAnyFileDownLoadCompletedEvent +=
+				(sender, args) => Application.Current.Dispatcher.Invoke(async () => await PagingViewModel.RefreshUi(PagingViewModel.PagingInfo.TotalPageCount, true)));
 
 		}
 
@@ -241,7 +241,7 @@ namespace MiroVan.ViewModel.DownLoad
 
 			await Init(currentPageSize);
 
-			Messenger.Default.Send(new MessengerTransmissionModel(), ConfigurationHelper.RefreshListToken);
+			Messenger.Default.Send(new MessengerTransmissionModel(), ConfigurationHelper.RefreshCourseWareListAndPagingToken);
 		}
 
 
