@@ -37,7 +37,9 @@ namespace MiroVan.Services.PagingStrategy
                 var temp1 = Mapper.Map<List<CourseListItem>>(temp);
 
                 //给课程详情提供数据
-                CourseDetailCache.CourseDetails = Mapper.Map<List<CourseDetail>>(temp);
+                // A later page adds its courses to those of the earlier pages; the first page starts afresh.
+                var details = Mapper.Map<List<CourseDetail>>(temp);
+                CourseDetailCache.CourseDetails = pageIndex == 1 || CourseDetailCache.CourseDetails == null ? details : CourseDetailCache.CourseDetails.Concat(details).ToList();
 
                 //转化成需要的结果
                 data.Result = new Tuple<JToken, int>(JsonConvert.SerializeObject(temp1), Convert.ToInt32(result.Result["total"]));

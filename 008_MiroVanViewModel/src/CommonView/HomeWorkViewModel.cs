@@ -1,8 +1,9 @@
 /*
  * Lists one page of the teacher's homework. A paging view model fetches the page, and its callback
  * keeps the results. InitData then wraps each entry in a panel view model whose delete command
- * calls back into RefreshLocalCache, which removes the entry from the paging cache by id and shows
- * a success tooltip through the messenger.
+ * calls back into RefreshLocalCache, which deletes it through ICourseService.DeleteHomeWork and, once
+ * that succeeds, removes the entry from the paging cache by id and shows a success tooltip through
+ * the messenger.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -17,12 +18,14 @@ using MiroVan.Model;
 using MiroVan.Model.Course;
 using MiroVan.Services.PagingStrategy;
 using MiroVan.ViewModel.UserControl;
+using MiroVan.ViewModel.ViewModelHelper;
 
 namespace MiroVan.ViewModel.CommonView
 {
     public class HomeWorkViewModel : ViewModelBase
     {
         private List<HomeWorkModel> _homeWorkModels;
+        private readonly ICourseService _courseService = Infrastructure.DI.IocManager.Current.ResolveOptional<ICourseService>();
 
         public List<HomeWorkPanelViewModel> HomeWorkPanelViewModel { get; set; }
 
@@ -68,6 +71,14 @@ namespace MiroVan.ViewModel.CommonView
         /// </summary>
         private async void RefreshLocalCache(string recordId)
         {
+            var isSuccess = false;
+            await CommandWrapper.Wrapper(() => _courseService.DeleteHomeWork(new List<string> { recordId }), model => isSuccess = model.Success);
+            if (!isSuccess)
+            {
+                Messenger.Default.Send(new MessengerTransmissionModel { ShowMessage = "删除失败，请重试!" }, ConfigurationHelper.TokenWaterMarkTooltip);
+                return;
+            }
+
             // Removal matches on Id, and the lambda reports whether anything was removed; the
             // tooltip below is sent either way.
             await PagingViewModel.OperateCacheData((list) =>

@@ -153,7 +153,7 @@ namespace MiroVan.ViewModel.CourseViewModel
             CountDowmHour = "00";
             CountDowmMin = "00";
             CountDowmSec = "00";
-            MonthInfo = $"{DateTime.Now.Month}月-{(DateTime.Now.Month+1)}月";
+            MonthInfo = $"{DateTime.Now.Month}月-{DateTime.Now.AddMonths(1).Month}月";
             ButtonToolTips = "上课前10分钟可进入教室";
         }
 
@@ -330,7 +330,8 @@ namespace MiroVan.ViewModel.CourseViewModel
             ParameterTransmissionHelper.PassParameter("courseId", _startingCourse.courseId);
             ParameterTransmissionHelper.PassParameter("takeClassLogId", _startingCourse.id);
 
-            // Attached on every press that gets this far; OnEndClass removes one attachment.
+            // Attached once however often the button is pressed; OnEndClass detaches it.
+            LiveGlobalInfoProvider.OnInitSuccessEvent -= LiveGlobalInfoProviderOnOnInitSuccessEvent;
             LiveGlobalInfoProvider.OnInitSuccessEvent += LiveGlobalInfoProviderOnOnInitSuccessEvent;
 
             await LiveGlobalInfoProvider.Init(_startingCourse.courseId, _startingCourse.title, Convert.ToInt32(_startingCourse.courseTimeIndex), _startingCourse.id,

@@ -215,7 +215,7 @@ namespace MiroVan.ViewModel.LiveRoom
                 FileUploadingPanelViewModel model = i == 0 ? new FileUploadingPanelViewModel("作业", _courseId) : new FileUploadingPanelViewModel("课件", _courseId);
                 model.OnUploadCompleted += (sender, s) =>
                 {
-                    string[] strs = s.Split(new[] {'_'}, StringSplitOptions.RemoveEmptyEntries);
+                    string[] strs = s.Split(new[] {'_'}, 2);
                     if (_fileUplodaServerPathDic.ContainsKey(strs[0]))
                     {
                         _fileUplodaServerPathDic[strs[0]] = strs[1];

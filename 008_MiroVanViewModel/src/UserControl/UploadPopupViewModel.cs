@@ -119,7 +119,7 @@ namespace MiroVan.ViewModel.UserControl
 
                 fileUploadingPanelViewModel.OnUploadCompleted += (object sender, string s) =>
                 {
-                    var array = s.Split(new[] {'_'}, StringSplitOptions.RemoveEmptyEntries);
+                    var array = s.Split(new[] {'_'}, 2);
                     var fileServerPath = string.Join("_", array.Skip(1));
                     if (_fileUplodaServerPathDic.ContainsKey(array[0]))
                     {

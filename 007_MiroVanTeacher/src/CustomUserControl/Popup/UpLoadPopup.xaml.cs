@@ -21,8 +21,8 @@ namespace MiroVan.Teacher.CustomUserControl.Popup
             Loaded += (sender, args) =>
             {
                 DataContext = viewModel;
-                HomeWordUpload.DataContext=viewModel.FileUploadingPanelViewModels.Where(s=>s.ButtonName.Equals("作业"));
-                CourseWareUpload.DataContext=viewModel.FileUploadingPanelViewModels.Where(s=>s.ButtonName.Equals("课件"));
+                HomeWordUpload.DataContext=viewModel.FileUploadingPanelViewModels.First(s=>s.ButtonName.Equals("作业"));
+                CourseWareUpload.DataContext=viewModel.FileUploadingPanelViewModels.First(s=>s.ButtonName.Equals("课件"));
             };
             
         }
