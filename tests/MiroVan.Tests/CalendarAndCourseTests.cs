@@ -11,7 +11,6 @@ using MiroVan.CommonHelper.ExceptionHandler;
 using MiroVan.IServices;
 using MiroVan.IServices.Course;
 using MiroVan.IServices.User;
-using MiroVan.Model;
 using MiroVan.Model.Course;
 using MiroVan.Services.PagingStrategy;
 using MiroVan.ViewModel.CommonView;
