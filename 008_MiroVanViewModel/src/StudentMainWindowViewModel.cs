@@ -97,6 +97,7 @@ namespace MiroVan.ViewModel
                 return;
             }
 
+            LiveGlobalInfoProvider.TeacherId = course.teacherId;
             Messenger.Default.Send(new MessengerTransmissionModel(), ConfigurationHelper.LivePreperData);
             ParameterTransmissionHelper.PassParameter("courseId", course.courseId);
             ParameterTransmissionHelper.PassParameter("takeClassLogId", course.id);

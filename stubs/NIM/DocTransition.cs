@@ -1,11 +1,15 @@
 // Plain stand-in for the NIM SDK's upload (NIM.Nos) and document transcoding (NIM.DocTransition)
-// service. An uploaded document is kept in a local folder (its URL prefix is that folder) and in
-// this client's document list; it is then reported transcoded (Completed) with its page count (the
-// pages a PDF declares, else one). No page images are rendered.
+// service. An uploaded document is kept in a local folder and in this client's document list; it is
+// then reported transcoded (Completed) with its page count (the pages a PDF declares, else one).
+// Rendering is the service's work: the stand-in serves its files over HTTP on this machine, at the
+// NimDocumentUrl setting (default http://127.0.0.1:18082/): the kept source file, and for each page
+// it reports a plain blank placeholder image.
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using NIM.DocTransition;
@@ -92,18 +96,25 @@ namespace NIM.DocTransition
     public static class DocTransApi
     {
         private static readonly List<DocTransInfo> Documents = new List<DocTransInfo>();
+        private static readonly string BaseUrl = ConfigurationManager.AppSettings["NimDocumentUrl"] ?? "http://127.0.0.1:18082/";
+        private static readonly string Folder = Path.Combine(Path.GetTempPath(), "nim-documents");
+        // 16x9 white pages
+        private static readonly byte[] BlankJpg = Convert.FromBase64String("/9j/2wBDAAEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQH/wAALCAAJABABAREA/8QAFQABAQAAAAAAAAAAAAAAAAAACgD/xAAUEAEAAAAAAAAAAAAAAAAAAAAA/9oACAEBAAA/AH8JJ//Z");
+        private static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAABAAAAAJCAAAAAAeQfPuAAAAD0lEQVR42mP4jwYYBokAAOAHj3EdG5ZfAAAAAElFTkSuQmCC");
+        private static HttpListener _listener;
         private static DocTransDelegate _notify;
 
         internal static DocTransInfo Keep(string filePath, NIM.Nos.DocTransitionParams param)
         {
+            Serve();
             var id = Guid.NewGuid().ToString("N");
-            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "nim-documents", id)).FullName;
+            var folder = Directory.CreateDirectory(Path.Combine(Folder, id)).FullName;
             File.Copy(filePath, Path.Combine(folder, "source." + param.SourceType));
             var text = File.ReadAllText(filePath, Encoding.GetEncoding("ISO-8859-1"));
             var pages = param.SourceType == NIMDocTranscodingFileType.pdf ? Math.Max(1, Regex.Matches(text, @"/Type\s*/Page\b").Count) : 1;
             var info = new DocTransInfo
             {
-                ID = id, Name = param.TransitionFileName, Extension = param.DocTransitionExt, UrlPrefix = new Uri(folder).AbsoluteUri,
+                ID = id, Name = param.TransitionFileName, Extension = param.DocTransitionExt, UrlPrefix = BaseUrl + id,
                 TransitionState = NIMDocTranscodingState.Completed, DestImageType = param.PictureType, SourceFileType = param.SourceType, PageNum = pages,
                 PictureList = Enumerable.Range(0, pages).Select(i => new DocTransPicture { Width = 1280, Height = 720 }).ToList()
             };
@@ -112,6 +123,38 @@ namespace NIM.DocTransition
         }
 
         internal static void Notify(DocTransInfo info) => _notify?.Invoke(200, info);
+
+        private static void Serve()
+        {
+            lock (Documents)
+            {
+                if (_listener != null) return;
+                _listener = new HttpListener();
+                _listener.Prefixes.Add(BaseUrl);
+                _listener.Start();
+            }
+            ClientAPI.Later(() =>
+            {
+                while (true) Answer(_listener.GetContext());
+            });
+        }
+
+        /// <summary>GET {id}/source.{type} gives the kept file, {id}/{quality}/{page}.jpg|png a blank page of 1..PageNum.</summary>
+        private static void Answer(HttpListenerContext context)
+        {
+            var parts = context.Request.Url.AbsolutePath.Trim('/').Split('/');
+            DocTransInfo info;
+            lock (Documents) info = Documents.FirstOrDefault(d => d.ID == parts[0]);
+            byte[] body = null;
+            int page;
+            if (info != null && parts.Length == 2 && parts[1] == "source." + info.SourceFileType)
+                body = File.ReadAllBytes(Path.Combine(Folder, info.ID, parts[1]));
+            else if (info != null && parts.Length == 3 && int.TryParse(Path.GetFileNameWithoutExtension(parts[2]), out page) && page >= 1 && page <= info.PageNum)
+                body = parts[2].EndsWith(".png") ? BlankPng : BlankJpg;
+            context.Response.StatusCode = body == null ? 404 : 200;
+            if (body != null) context.Response.OutputStream.Write(body, 0, body.Length);
+            context.Response.Close();
+        }
 
         public static void RegisterNotifyCallback(DocTransDelegate cb) => _notify = cb;
 

@@ -34,8 +34,9 @@ namespace MiroVan.Tests
 
             await LogIn(Student, StudentPassword);
             Assert.Equal(new[] { "鲜花", "奖杯", "火箭" }, (await live.GetGift()).Result.Select(g => g.Name));
+            var coins = (int)(await Resolve<IUserService>().GetUserBaseInfoByAccessToken()).Result["monkeyCoin"];
             Assert.True((await live.GivingGift("g2", "t1")).Success);
-            Assert.Equal(90, (int)(await Resolve<IUserService>().GetUserBaseInfoByAccessToken()).Result["monkeyCoin"]);
+            Assert.Equal(coins - 10, (int)(await Resolve<IUserService>().GetUserBaseInfoByAccessToken()).Result["monkeyCoin"]);
             Assert.False((await live.GivingGift("g3", "t1")).Success);
         }
     }

@@ -80,7 +80,7 @@ namespace MiroVan.ViewModel.NimLiveRoom
             TakeClassLogId = takeClassId;
             TakeClassType = takeClassType;
             UserBriefRecord = new Dictionary<string, UserBriefInfo>();
-            if (UserInfoProviderBase.CurrentUser.UserBaseInfo.type.Equals(UserAccountType.Teacher))
+            if (UserInfoProviderBase.CurrentUser.UserBaseInfo.type.Equals(UserAccountType.Student))
             {
                 await GetGiftInfo();
             }

@@ -781,13 +781,17 @@ namespace MiroVan.ViewModel.NimLiveRoom
             NIM.DocTransition.DocTransApi.DeleteTransition(fileId, callback);
         }
 
+        private static NIM.DocTransition.DocTransDelegate _transCodingCallBack;
+
         /// <summary>
-        ///注册全局文档转码通知回调
+        ///注册全局文档转码通知回调（通知是全局的：每个上传中的文件都留在通知列表里）
         /// </summary>
         /// <param name="cb"></param>
         public static void RegiterTransCodingCallBack(NIM.DocTransition.DocTransDelegate cb)
         {
-            NIM.DocTransition.DocTransApi.RegisterNotifyCallback(cb);
+            _transCodingCallBack -= cb;
+            _transCodingCallBack += cb;
+            NIM.DocTransition.DocTransApi.RegisterNotifyCallback(_transCodingCallBack);
         }
 
 

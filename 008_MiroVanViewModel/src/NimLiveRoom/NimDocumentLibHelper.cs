@@ -252,7 +252,8 @@ namespace MiroVan.ViewModel.NimLiveRoom
             }
 
             fileSaveInfo.PictureInfos = localPictureInfos;
-            await JsonFileOperateHelper.InsertListItemToFileAsync(_loacalFileManagerPath, fileSaveInfo, 0);
+            using (await _asyncLock.LockAsync())
+                await JsonFileOperateHelper.InsertListItemToFileAsync(_loacalFileManagerPath, fileSaveInfo, 0);
             LiveGlobalInfoProvider.DocumentDowloadList.Add(fileSaveInfo);
             return fileSaveInfo;
         }

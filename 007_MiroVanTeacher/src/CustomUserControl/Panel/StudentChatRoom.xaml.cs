@@ -5,6 +5,7 @@ using MiroVan.CommonHelper;
 using MiroVan.CommonHelper.ExceptionHandler;
 using MiroVan.IServices;
 using MiroVan.Teacher.Hepler;
+using MiroVan.Teacher.Views.NimLiveRoom.PopupPanel;
 using MiroVan.ViewModel.NimLiveRoom;
 
 namespace MiroVan.Teacher.CustomUserControl.Panel
@@ -15,6 +16,7 @@ namespace MiroVan.Teacher.CustomUserControl.Panel
     public partial class StudentChatRoom : UserControl
     {
         private ChatRoomViewModel _chatRoomViewModel;
+        private TipOffWindow _tipOffWindow;
 
         public StudentChatRoom()
         {
@@ -109,6 +111,11 @@ namespace MiroVan.Teacher.CustomUserControl.Panel
                     GiftControl.WrapperAllBorder.Focus();
                 }
             }
+        }
+
+        private void TipOff_OnClick(object sender, RoutedEventArgs e)
+        {
+            (_tipOffWindow ?? (_tipOffWindow = new TipOffWindow())).ShowWindow();
         }
 
         private void SendMessage_OnClick(object sender, RoutedEventArgs e)

@@ -50,6 +50,7 @@ namespace MiroVan.Teacher.Views.NimLiveRoom
                 _viewModel.CloseLiveRoom();
             };
             MessengerRegister();
+            InitLiveClassTools();
         }
 
         private void ShowInformation(string message)

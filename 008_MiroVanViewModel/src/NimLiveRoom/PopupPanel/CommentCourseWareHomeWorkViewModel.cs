@@ -216,12 +216,10 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
                 FileUploadingPanelViewModel vm = i == 0 ? new FileUploadingPanelViewModel("作业", _courseId) : new FileUploadingPanelViewModel("课件", _courseId);
                 vm.OnUploadCompleted += (sender, s) =>
                 {
-                    // The completion string is split on underscores with empty pieces dropped; the
-                    // first piece is the key and the rest, rejoined, form the path. For 作业_a_b.doc
-                    // the key is 作业 and the path a_b.doc, and a doubled underscore in the path
-                    // collapses to one. A repeat upload under the same key overwrites the earlier
-                    // path.
-                    var ss = s.Split(new[] { '_' }, StringSplitOptions.RemoveEmptyEntries);
+                    // The completion string is split at the first underscore; the first piece is the
+                    // key and the rest is the path. For 作业_a_b.doc the key is 作业 and the path
+                    // a_b.doc. A repeat upload under the same key overwrites the earlier path.
+                    var ss = s.Split(new[] { '_' }, 2);
                     var serverPath = string.Join("_", ss.Skip(1));
                     if (_fileUplodaServerPathDic.ContainsKey(ss[0]))
                     {

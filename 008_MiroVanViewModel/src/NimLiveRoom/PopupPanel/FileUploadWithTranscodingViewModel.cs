@@ -501,7 +501,7 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
         }
 
         /// <summary>
-        /// Non-200 notices are ignored. The received info replaces _transcodingParam, so the
+        /// Non-200 notices and those of other files are ignored. The received info replaces _transcodingParam, so the
         /// thumbnail and download use server values. On Completed, a running timer is sped up to
         /// finish the bar. A stopped timer means the bar was already parked at 99% or never
         /// started, so 100% is shown and completion raised at once. Each completion also adds a
@@ -510,7 +510,7 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
         private void TransCodingCallBack(int code, DocTransInfo info)
         {
             {
-                if (code != 200) return;
+                if (code != 200 || info.ID != _fileId) return;
                 _transcodingParam = info;
                 switch (info.TransitionState)
                 {

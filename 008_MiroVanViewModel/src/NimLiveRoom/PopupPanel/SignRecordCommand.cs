@@ -10,7 +10,7 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
 {
     public class SignRecordCommand
     {
-        private static List<SignRecorder> _recorder;
+        private static readonly Dictionary<string, List<SignRecorder>> Recorders = new Dictionary<string, List<SignRecorder>>();
         private readonly string _classId;
         private readonly string _filePath = ConfigurationHelper.LiveRoomSignFileSavePath;
 
@@ -25,22 +25,21 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
 
         public async Task<List<SignRecorder>> InitFile()
         {
-            if (_recorder != null)
-                return _recorder;
+            if (Recorders.ContainsKey(_classId))
+                return Recorders[_classId];
 
             if (Directory.Exists(_filePath))
             {
                 Directory.CreateDirectory(_filePath);
             }
 
-            _recorder = await JsonFileOperateHelper.GetAllItemsAsync<SignRecorder>(
+            return Recorders[_classId] = await JsonFileOperateHelper.GetAllItemsAsync<SignRecorder>(
                 string.Format("{0}\\{1}.json", _filePath, _classId));
-            return _recorder;
         }
 
         public async void AddRecord(SignRecorder record)
         {
-            _recorder.Add(record);
+            (await InitFile()).Add(record);
 
             //异步写到文件当中去
             await

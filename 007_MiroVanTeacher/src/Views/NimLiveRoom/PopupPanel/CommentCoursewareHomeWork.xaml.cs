@@ -19,8 +19,8 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.PopupPanel
             InitializeComponent();
             DataContext = _viewModel;
 
-            HomeWordUpload.DataContext = _viewModel.FileUploadingPanelViewModels.Where(s => s.ButtonName.Equals("作业"));
-            CourseWareUploadPanel.DataContext = _viewModel.FileUploadingPanelViewModels.Where(s => s.ButtonName.Equals("课件"));
+            HomeWordUpload.DataContext = _viewModel.FileUploadingPanelViewModels.First(s => s.ButtonName.Equals("作业"));
+            CourseWareUploadPanel.DataContext = _viewModel.FileUploadingPanelViewModels.First(s => s.ButtonName.Equals("课件"));
 
             Closing += (sender, args) =>
             {

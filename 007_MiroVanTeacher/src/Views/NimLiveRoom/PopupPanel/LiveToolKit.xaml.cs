@@ -49,6 +49,7 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.PopupPanel
             _toolKits.Add(ScreenBurshType.Courseware,new ToolKit());
             _toolKits.Add(ScreenBurshType.Setting,new ToolKit());
             _toolKits.Add(ScreenBurshType.Clear,new ToolKit());
+            _toolKits.Add(ScreenBurshType.Sign,new ToolKit());
             _toolKits.Add(ScreenBurshType.ImportFile,new ToolKit());
             _toolKits.Add(ScreenBurshType.SaveDeskTopPicture,new ToolKit());
             _toolKits.Add(ScreenBurshType.Undo,new ToolKit());
@@ -112,7 +113,7 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.PopupPanel
                         RaiseOnBurshTypeChanged(ScreenBurshType.ImportFile);
                         break;
                     case "SignButton":
-                        RaiseOnBurshTypeChanged(ScreenBurshType.Clear);
+                        RaiseOnBurshTypeChanged(ScreenBurshType.Sign);
                         break;
                     case "Setting":
                         RaiseOnBurshTypeChanged(ScreenBurshType.Setting);
@@ -150,6 +151,7 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.PopupPanel
                 case ScreenBurshType.Setting:
                 case ScreenBurshType.ImportFile:
                 case ScreenBurshType.Courseware:
+                case ScreenBurshType.Sign:
                     ColorSizePanel.Visibility = Visibility.Collapsed;
                     break;
                 default:

@@ -5,10 +5,13 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
+using GalaSoft.MvvmLight.Messaging;
 using MiroVan.CommonHelper;
+using MiroVan.CommonHelper.ExceptionHandler;
 using MiroVan.IServices;
 using MiroVan.ViewModel.NimLiveRoom;
 
@@ -106,6 +109,40 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.Whiteborard
                 throw;
             }
              HiddenPointerImage();
+            Messenger.Default.Register<MessengerTransmissionModel>(this, ConfigurationHelper.LiveRoomUseImage,
+                model => _canvas.Dispatcher.Invoke(() => UseDocument(model.TransmissionData as FileSaveInfo)));
+        }
+
+        private FileSaveInfo _document;
+        private int _documentPage;
+
+        /// <summary>
+        /// 使用文档（文档库、历史课件）：清空画板显示第一页，PageDown/PageUp 翻页；翻页记录随画板数据发给学生
+        /// </summary>
+        private void UseDocument(FileSaveInfo document)
+        {
+            if (document == null) return;
+            if (_document == null)
+            {
+                Window.GetWindow(_canvas).PreviewKeyDown += (sender, args) =>
+                {
+                    if (args.Key == Key.PageDown || args.Key == Key.PageUp)
+                        FlipPage(_documentPage + (args.Key == Key.PageDown ? 1 : -1));
+                };
+            }
+            _document = document;
+            Clear();
+            FlipPage(1);
+        }
+
+        /// <summary>
+        /// 翻到文档第 page 页（封面不计）
+        /// </summary>
+        public void FlipPage(int page)
+        {
+            if (_document == null || page < 1 || page >= _document.PictureInfos.Count) return;
+            _documentPage = page;
+            AddRecorder(DrawImage.FlipEvent(_canvas, _document, page));
         }
 
         private void PaintRecorderOnDataOverLoad(object sender, EventArgs eventArgs)
