@@ -96,7 +96,7 @@ namespace NIM.DocTransition
     public static class DocTransApi
     {
         private static readonly List<DocTransInfo> Documents = new List<DocTransInfo>();
-        private static readonly string BaseUrl = ConfigurationManager.AppSettings["NimDocumentUrl"] ?? "http://127.0.0.1:18082/";
+        private static readonly string BaseUrl = (ConfigurationManager.AppSettings["NimDocumentUrl"] ?? "http://127.0.0.1:18082").TrimEnd('/') + "/";
         private static readonly string Folder = Path.Combine(Path.GetTempPath(), "nim-documents");
         // 16x9 white pages
         private static readonly byte[] BlankJpg = Convert.FromBase64String("/9j/2wBDAAEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQH/wAALCAAJABABAREA/8QAFQABAQAAAAAAAAAAAAAAAAAACgD/xAAUEAEAAAAAAAAAAAAAAAAAAAAA/9oACAEBAAA/AH8JJ//Z");

@@ -12,6 +12,7 @@ using GalaSoft.MvvmLight.Messaging;
 using MiroVan.CommonHelper;
 using MiroVan.CommonHelper.ExceptionHandler;
 using MiroVan.IServices;
+using MiroVan.IServices.Comment;
 using MiroVan.IServices.Course;
 using MiroVan.IServices.User;
 using MiroVan.Model.CommentManager;
@@ -54,8 +55,20 @@ namespace MiroVan.Tests
         /// <summary>A file of the given pages (the stand-in counts a PDF's page objects).</summary>
         private static string Doc(string name, int pages)
         {
+            TestHost.Start();
             var path = Path.Combine(TestHost.WorkDir, name);
             File.WriteAllText(path, "%PDF-1.4\n" + string.Concat(Enumerable.Repeat("<< /Type /Page >>\n", pages)));
+            return path;
+        }
+
+        /// <summary>A one-page PDF uploaded earlier in course k1 for a lesson, through NimDocumentLibHelper.UploadFile.</summary>
+        private static async Task<string> Uploaded(string name, string lesson)
+        {
+            var path = Doc(name, 1);
+            var uploaded = new TaskCompletionSource<int>();
+            Assert.Equal(FileUploadResponseCode.FileStartUpload, await new NimDocumentLibHelper().UploadFile(path, name, "k1", lesson, 1,
+                (code, url, json, data) => uploaded.TrySetResult(code), (done, total, json, data) => { }));
+            Assert.Equal(200, await uploaded.Task);
             return path;
         }
 
@@ -96,11 +109,7 @@ namespace MiroVan.Tests
         [Fact]
         public async Task AnEarlierLessonsDocumentIsDownloadedOnceAndUsedAndAMissingOneIsReported()
         {
-            await LogIn(Teacher, TeacherPassword);
-            var uploaded = new TaskCompletionSource<int>();
-            Assert.Equal(FileUploadResponseCode.FileStartUpload, await new NimDocumentLibHelper().UploadFile(Doc("history.pdf", 1), "task-h", "k1", "L10", 0,
-                (code, url, json, data) => uploaded.TrySetResult(code), (done, total, json, data) => { }));
-            Assert.Equal(200, await uploaded.Task);
+            await Uploaded("history.pdf", "L10");
             await EnterClass(Teacher, TeacherPassword, UserAccountType.Teacher, "k1", "L11");
             // The item ChatRoomViewModel.InitHistoryCourseWareRecord makes of it for lesson L10's record.
             var document = LiveGlobalInfoProvider.DocumentList.Single(d => d.TransDocumentInfo.Name == "history.pdf");
@@ -148,7 +157,7 @@ namespace MiroVan.Tests
         [Fact]
         public async Task AStudentGivesTheClassTeacherAGiftTheyCanAfford()
         {
-            LiveGlobalInfoProvider.GiftModels = new List<MiroVan.Model.Live.GiftModel>();
+            LiveGlobalInfoProvider.GiftModels = new List<MiroVan.Model.Live.GiftModel>(); // as in a new program
             await EnterClass(Student, StudentPassword, UserAccountType.Student, "k2", "L23");
             Assert.Equal(new[] { "g1", "g2", "g3" }, new GiftViewModel().GiftModels.Select(g => g.Id));
             // StudentMainWindowViewModel.StartClass takes the teacher of the class chosen.
@@ -164,12 +173,9 @@ namespace MiroVan.Tests
         [Fact]
         public async Task AfterClassTheTeacherCommentsStudentsSetsHomeworkAndSubmitsTheCoursewareUsed()
         {
-            await LogIn(Teacher, TeacherPassword);
-            var pdf = Doc("used.pdf", 1);
-            var uploaded = new TaskCompletionSource<int>();
-            await new NimDocumentLibHelper().UploadFile(pdf, "task-c", "k1", "L11", 1, (code, address, json, data) => uploaded.TrySetResult(code), (done, total, json, data) => { });
-            Assert.Equal(200, await uploaded.Task);
+            var pdf = await Uploaded("used.pdf", "L11");
             await EnterClass(Teacher, TeacherPassword, UserAccountType.Teacher, "k1", "L11");
+            // A student who joined the class, as NimTestViewModel records them.
             LiveGlobalInfoProvider.UserBriefRecord["s2"] = new MiroVan.Model.User.UserBriefInfo { UserId = "s2", UserName = "小红", UserType = UserAccountType.Student };
             var window = new CommentCourseWareHomeWorkViewModel();
             window.InitStudentInfo();
@@ -201,7 +207,7 @@ namespace MiroVan.Tests
             var comment = (await Page<MeToStudentCommentModel>(new MeToStudentCommentPaging(), 1, 10)).First();
             Assert.True((await courses.DeleteHomeWork(new List<string> { work.Id })).Success);
             Assert.True((await courses.DeleteCourseWareById(ware.Id)).Success);
-            Assert.True((await Resolve<IServices.Comment.ICommentService>().DeleteComment(comment.Id)).Success);
+            Assert.True((await Resolve<ICommentService>().DeleteComment(comment.Id)).Success);
             Assert.Equal(new[] { url, choice.SourcePath, "课堂表现很好" }, new[] { work.UploadFileUrl, ware.FileUrl, comment.CommentContent });
         }
 
@@ -217,7 +223,7 @@ namespace MiroVan.Tests
 
             await LogIn(Teacher, TeacherPassword);
             var received = (await Page<StudentToMeCommentModel>(new StudentToMeCommentPaging(), 1, 10)).First();
-            Assert.True((await Resolve<IServices.Comment.ICommentService>().DeleteComment(received.Id)).Success);
+            Assert.True((await Resolve<ICommentService>().DeleteComment(received.Id)).Success);
             Assert.Equal(new object[] { "讲解清楚", 4 }, new object[] { received.CommentContent, received.CommentStar });
         }
     }
