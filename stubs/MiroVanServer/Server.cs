@@ -35,6 +35,7 @@ namespace MiroVanServer
         private readonly Dictionary<string, string> _codes = new Dictionary<string, string>();
         private readonly Random _random = new Random();
         private readonly object _gate = new object();
+        private readonly string _prefix;
 
         public static void Main(string[] args)
         {
@@ -46,8 +47,12 @@ namespace MiroVanServer
 
         public Server(int port)
         {
-            _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            _prefix = $"http://127.0.0.1:{port}";
+            _listener.Prefixes.Add(_prefix + "/");
             _data = JObject.Parse(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.json")));
+            // Seeded files are served from files/ beside the seed, under this server's address.
+            foreach (var v in _data.Descendants().OfType<JValue>().Where(v => v.Type == JTokenType.String && ((string)v.Value).StartsWith("/files/")))
+                v.Value = _prefix + v.Value;
             var now = DateTime.UtcNow;
             foreach (var p in _data.Descendants().OfType<JProperty>().Where(p => (p.Name.EndsWith("Time") || p.Name.EndsWith("Date")) && p.Value.Type == JTokenType.Integer).ToList())
                 p.Value = Ms(now.AddMinutes((long)p.Value));
@@ -86,6 +91,11 @@ namespace MiroVanServer
         private void Answer(HttpListenerContext context)
         {
             var path = context.Request.Url.AbsolutePath;
+            if (path.StartsWith("/files/"))
+            {
+                ServeFile(context, path.Substring("/files/".Length));
+                return;
+            }
             var status = 200;
             JToken body;
             try
@@ -121,6 +131,30 @@ namespace MiroVanServer
             context.Response.ContentType = "application/json; charset=utf-8";
             context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
+        }
+
+        /// <summary>
+        /// GET /files/{key}: a seeded file, or an object uploaded to the storage stand-in
+        /// (OssObjects/{bucket}/{key} in the working folder), which the platform serves under /files/.
+        /// </summary>
+        private static void ServeFile(HttpListenerContext context, string key)
+        {
+            var seeded = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "files", key);
+            var file = File.Exists(seeded) ? seeded : Directory.Exists("OssObjects")
+                ? Directory.GetDirectories("OssObjects").Select(b => Path.Combine(b, key)).FirstOrDefault(File.Exists)
+                : null;
+            if (file == null)
+            {
+                context.Response.StatusCode = 404;
+                context.Response.Close();
+                return;
+            }
+            var bytes = File.ReadAllBytes(file);
+            var from = context.Request.Headers["Range"] == null ? 0 : int.Parse(context.Request.Headers["Range"].Substring(6).Split('-')[0]);
+            context.Response.StatusCode = from == 0 ? 200 : 206;
+            context.Response.ContentLength64 = bytes.Length - from;
+            context.Response.OutputStream.Write(bytes, from, bytes.Length - from);
             context.Response.Close();
         }
 

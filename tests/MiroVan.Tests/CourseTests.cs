@@ -69,7 +69,7 @@ namespace MiroVan.Tests
             Assert.Equal(5, wares.Count);
             Assert.Equal("/files/ware/听力.mp3", (await Page<CourseWareModel>(new CourseWarePaging(), 1, 10, P("Name", "听力"))).Single().FileUrl);
 
-            var added = wares.Where(w => !w.FileUrl.StartsWith("/files/ware/w")).Select(w => w.Id).ToList();
+            var added = wares.Where(w => !w.FileUrl.Contains("/files/ware/w")).Select(w => w.Id).ToList();
             Assert.True((await courseService.DeleteCourseWare(added.Take(2).ToList())).Success);
             Assert.True((await courseService.DeleteCourseWareById(added[2])).Success);
             Assert.False((await courseService.DeleteCourseWareById(added[0])).Success);
