@@ -4,7 +4,7 @@
  * going on now: they are offered for choice on TokenStudentClassChoosing, or, when there is none, a
  * notice goes out on StudentTokenPopupInfo. StartClass hands the chosen class to the live-room layer
  * and waits for its init event before messaging the view to open the classroom; OnEndClass detaches
- * that handler. Closing the window shuts the application down.
+ * that handler. Closing the window logs out of the IM and shuts the application down.
  */
 using System;
 using System.Collections.Generic;
@@ -47,7 +47,11 @@ namespace MiroVan.ViewModel
         public StudentMainWindowViewModel()
         {
             StartClassCommand = new RelayCommand(async () => { await ChooseClassAction(); });
-            CloseWindowCommand = new RelayCommand(() => Application.Current.Shutdown());
+            CloseWindowCommand = new RelayCommand(() =>
+            {
+                LivingCore.Release();
+                Application.Current.Shutdown();
+            });
         }
 
         /// <summary>
@@ -68,7 +72,7 @@ namespace MiroVan.ViewModel
         private async Task ChooseClassAction()
         {
             var today = (await TimeProvider.GetCurrentTimeAsync()).Date;
-            var result = await _curriculumService.GetStudentCurriculumOnClassing(today, today.AddDays(1));
+            var result = await _curriculumService.GetStudentCurriculumOnClassing(today.AddDays(-1), today.AddDays(1));
             if (!result.Success || result.Result == null || result.Result.Count <= 0)
             {
                 SendPopupInfo(result.Success ? "当前没有正在上的课程！" : result.Reason);
@@ -100,6 +104,7 @@ namespace MiroVan.ViewModel
             Messenger.Default.Send(new MessengerTransmissionModel(), ConfigurationHelper.LivePreperData);
             ParameterTransmissionHelper.PassParameter("courseId", course.courseId);
             ParameterTransmissionHelper.PassParameter("takeClassLogId", course.id);
+            LiveGlobalInfoProvider.OnInitSuccessEvent -= LiveGlobalInfoProviderOnOnInitSuccessEvent;
             LiveGlobalInfoProvider.OnInitSuccessEvent += LiveGlobalInfoProviderOnOnInitSuccessEvent;
             await LiveGlobalInfoProvider.Init(course.courseId, course.title, Convert.ToInt32(course.courseTimeIndex), course.id, course.type);
         }
