@@ -64,8 +64,8 @@ namespace MiroVan.ViewModel.CourseViewModel
 
         /// <summary>
         /// For each tab, the query state is the tab index plus one, so tab 2 loads "state=3". The
-        /// stack parameter is the index as a string. The value stored in CourseState is the one the
-        /// next CourseManagerViewModel will select by default.
+        /// stack parameter is the index as a string. CourseState stores the index, which is the
+        /// CourseState value the list page reads and the tab the next CourseManagerViewModel selects.
         /// </summary>
         private void TitleBarChoosed(int index)
         {
@@ -75,12 +75,12 @@ namespace MiroVan.ViewModel.CourseViewModel
                 case 0:
                     this.AddToStack("上课中", "0");
                     this.TitlebarFrameSource = "CoursePanelList.xaml?state=1";
-                    Application.Current.Properties[ConfigurationHelper.CourseState] = 1;
+                    Application.Current.Properties[ConfigurationHelper.CourseState] = 0;
                     break;
                 case 1:
                     this.AddToStack("待上课", "1");
                     this.TitlebarFrameSource = "CoursePanelList.xaml?state=2";
-                    Application.Current.Properties[ConfigurationHelper.CourseState] = 0;
+                    Application.Current.Properties[ConfigurationHelper.CourseState] = 1;
                     break;
                 case 2:
                     this.AddToStack("已完成", "2");

@@ -40,13 +40,13 @@ namespace MiroVan.ViewModel.ViewModelHelper
                 {
                     transmissionModel.IsProgressCanCancel = true;
                 }
-                Messenger.Default.Send(transmissionModel, messengerToken);
 
-                // If func is null or returns null, only the Start message is sent and no ending
-                // message follows.
+                // If func is null or returns null (a form that failed validation), no message is
+                // sent, so no progress dialog opens that nothing would close.
                 var funcResult = func?.Invoke();
                 if(funcResult != null)
                 {
+                    Messenger.Default.Send(transmissionModel, messengerToken);
                     var response = await funcResult;
 
                     // The continuation runs before the ending message, so if it throws, the catch

@@ -77,14 +77,14 @@ namespace MiroVan.ViewModel.ViewModelHelper
             SiteInfo info=null;
             while (isFind)
             {
-                // The clicked entry is popped as well, so after the send the trail ends just below
-                // it.
                 info = _stack.Pop();
                 if (info.SiteName.Equals(siteName))
                 {
                     isFind = false;
                 }
             }
+            // The clicked entry stays on top: it is the page shown next, the breadcrumb's last name.
+            _stack.Push(info);
             //虽然Send方法中没有参数限制，但是可能导致某些站点被隔离无法收到消息
             Messenger.Default.Send(info,info.MessengerToken);
         }

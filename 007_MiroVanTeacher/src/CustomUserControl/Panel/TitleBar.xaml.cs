@@ -48,6 +48,10 @@ namespace MiroVan.Teacher.CustomUserControl.Panel
         /// One fraction of the canvas width per title, all equal to 1/count.
         /// </summary>
         private List<double> TitleWithdPercentList { get; set; }
+        /// <summary>
+        /// Set once the default tab's command has run.
+        /// </summary>
+        private bool _isDefaultOpened;
         #endregion
 
         #region Construct
@@ -242,10 +246,11 @@ namespace MiroVan.Teacher.CustomUserControl.Panel
                 {
                     uc.Command = _customTitleBar.TitleBarCommand;
                     uc.CommandParameter = i - 1;
-                    if (i - 1 == _customTitleBar.DefaultSelectedIndex)//初始化时设置默认
+                    if (i - 1 == _customTitleBar.DefaultSelectedIndex && !_isDefaultOpened)//初始化时设置默认
                     {
-                        // The default tab's command runs during every rebuild, including each
-                        // resize, not only on the first build.
+                        // Only the first build opens the default tab's page; a resize rebuild
+                        // keeps the page shown.
+                        _isDefaultOpened = true;
                         _customTitleBar.TitleBarCommand.Execute(i - 1);
                     }
                 }
