@@ -71,6 +71,8 @@ namespace MiroVan.Tests
         [Fact]
         public void CourseDetailTabsOpenTheirPagesAtOneBreadcrumbLevel()
         {
+            // The trail starts at the menu's entry, as the main window puts it.
+            SiteMapStack.Current.AddToStack(new SiteInfo { SiteName = "课程管理", Level = SiteMapLevelType.Root });
             var detail = new CourseDetailViewModel();
             detail.TitleBarCommand.Execute(1);
             Assert.Equal("../CommonView/StudentManager.xaml", detail.TitlebarFrameSource);
