@@ -1,9 +1,15 @@
 // Plain stand-in for the NIM SDK's video chat (VChatAPI), its devices (DeviceAPI) and the
 // whiteboard data channel (NIM.NIMRts.RtsAPI), which need the vendor's native libraries, media
 // servers and real devices. Rooms are created and joined, devices start and the whiteboard
-// connects with the codes the callers treat as success; no media or whiteboard data flows.
+// connects with the codes the callers treat as success; no media flows. Whiteboard data sent on a
+// session reaches, in order, the receive handler of every other session joined to the same
+// conference in this process, with the sender's account as uid, as the SDK's server relays it.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading.Tasks;
 
 namespace NIM
 {
@@ -136,6 +142,15 @@ namespace NIM.NIMRts
 
     public static class RtsAPI
     {
+        private class Member
+        {
+            public string Conference;
+            public string Account;
+            public OnRecData Receiver;
+            public Task Delivered = Task.CompletedTask;
+        }
+
+        private static readonly ConcurrentDictionary<string, Member> Members = new ConcurrentDictionary<string, Member>();
         private static string _sessionId;
 
         public static void CreateConference(string name, string customInfo, NimRtsCreateCbFunc cb) =>
@@ -144,18 +159,47 @@ namespace NIM.NIMRts
         public static void JoinConference(string name, string jsonExtension, NimRtsJoinCbFunc cb)
         {
             var sessionId = _sessionId = name + ":" + Guid.NewGuid().ToString("N");
+            Members[sessionId] = new Member { Conference = name, Account = ClientAPI.Account };
             ClientAPI.Later(() => cb?.Invoke(200, sessionId, "", IntPtr.Zero));
         }
 
         public static void Hangup(string sessionId, HangupResHandler cb)
         {
+            Member member;
+            if (sessionId != null) Members.TryRemove(sessionId, out member);
             _sessionId = null;
             ClientAPI.Later(() => cb?.Invoke(200, sessionId));
         }
 
-        public static void SendData(string sessionId, NIMRtsChannelType channelType, IntPtr data, int size) { }
+        /// <summary>Hands a copy of the data to the other sessions of the sender's conference, one delivery after another per session.</summary>
+        public static void SendData(string sessionId, NIMRtsChannelType channelType, IntPtr data, int size)
+        {
+            Member from;
+            if (sessionId == null || !Members.TryGetValue(sessionId, out from)) return;
+            var bytes = new byte[size];
+            Marshal.Copy(data, bytes, 0, size);
+            foreach (var to in Members.Where(m => m.Key != sessionId && m.Value.Conference == from.Conference && m.Value.Receiver != null))
+            {
+                lock (to.Value)
+                {
+                    to.Value.Delivered = to.Value.Delivered.ContinueWith(t =>
+                    {
+                        var copy = Marshal.AllocHGlobal(size);
+                        Marshal.Copy(bytes, 0, copy, size);
+                        try { to.Value.Receiver(to.Key, (int)channelType, from.Account, copy, size); }
+                        finally { Marshal.FreeHGlobal(copy); }
+                    });
+                }
+            }
+        }
 
-        public static void SetReceiveDataCallback(OnRecData cb) { }
+        /// <summary>The handler of the session joined last.</summary>
+        public static void SetReceiveDataCallback(OnRecData cb)
+        {
+            Member member;
+            var sessionId = _sessionId;
+            if (sessionId != null && Members.TryGetValue(sessionId, out member)) member.Receiver = cb;
+        }
 
         /// <summary>Reports the joined session's data channel as connected.</summary>
         public static void SetConnectionNotifyCallback(OnConnectNotify cb)

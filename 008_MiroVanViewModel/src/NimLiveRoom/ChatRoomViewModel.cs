@@ -337,12 +337,14 @@ namespace MiroVan.ViewModel.NimLiveRoom
                     #region 收到白板标注授权
 
                     case MessageType.WhiteboardAuthority:
+                        WhiteboardAuthorityNotfiy(baseCustomMessageModel.ToUserId, MessageType.WhiteboardAuthority);
                         break;
                     #endregion
 
                     #region 失去白板标注授权
 
                     case MessageType.WhiteboardLoseAuthority:
+                        WhiteboardAuthorityNotfiy(baseCustomMessageModel.ToUserId, MessageType.WhiteboardLoseAuthority);
                         break;
                     #endregion
 
@@ -451,11 +453,11 @@ namespace MiroVan.ViewModel.NimLiveRoom
 
         }
 
-        private void WhiteboardAuthorityNotfiy(string toUserId)
+        private void WhiteboardAuthorityNotfiy(string toUserId, MessageType messageType)
         {
             if (UserInfoProviderBase.CurrentUser.UserBaseInfo.id.Equals(toUserId))
             {
-                Messenger.Default.Send(new MessengerTransmissionModel(), ConfigurationHelper.ReciveWhiteboardAuthorityMessage);
+                Messenger.Default.Send(new MessengerTransmissionModel { TransmissionData = messageType }, ConfigurationHelper.ReciveWhiteboardAuthorityMessage);
             }
         }
 

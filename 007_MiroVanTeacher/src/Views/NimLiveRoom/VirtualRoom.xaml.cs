@@ -11,6 +11,7 @@ namespace MiroVan.Teacher.Views.NimLiveRoom
         public VirtualRoom()
         {
             InitializeComponent();
+            InitWhiteboard();
             DataContext = new NimTestViewModel(ExpandImage);
         }
     }

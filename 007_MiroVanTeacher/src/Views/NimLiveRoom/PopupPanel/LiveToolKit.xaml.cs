@@ -57,7 +57,7 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.PopupPanel
             _toolKits.Add(ScreenBurshType.Rect, new ToolKit());
             _toolKits.Add(ScreenBurshType.ArrowLine, new ToolKit(3));
             _toolKits.Add(ScreenBurshType.Circle, new ToolKit());
-            _toolKits.Add(ScreenBurshType.Eraser, new ToolKit(12));
+            _toolKits.Add(ScreenBurshType.TextArea, new ToolKit(12));
         }
 
         private void ColorSizeEventRegister()
@@ -97,7 +97,7 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.PopupPanel
                         RaiseOnBurshTypeChanged(ScreenBurshType.Circle);
                         break;
                     case "TextArea":
-                        RaiseOnBurshTypeChanged(ScreenBurshType.Eraser);
+                        RaiseOnBurshTypeChanged(ScreenBurshType.TextArea);
                         break;
                     case "ArrowLine":
                         RaiseOnBurshTypeChanged(ScreenBurshType.ArrowLine);

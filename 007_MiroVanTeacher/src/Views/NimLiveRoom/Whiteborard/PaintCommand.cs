@@ -113,7 +113,7 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.Whiteborard
             RaiseOnDataOverLoad();
         }
 
-        private static readonly Image PointerImage = new Image
+        private readonly Image PointerImage = new Image
         {
             Source = Application.Current.FindResource("LivePointerImage") as BitmapImage,
             Width = 14,

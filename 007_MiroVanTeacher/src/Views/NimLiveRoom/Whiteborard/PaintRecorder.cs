@@ -228,16 +228,6 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.Whiteborard
             {
 
                 List<PaintObject> paintObjects = ParseReciveData(recivedData);
-                // A student queues a batch only if every item in it is a clear-screen object; any
-                // other item causes the whole batch to be dropped.
-                if (UserInfoProviderBase.CurrentUser.UserBaseInfo.type == UserAccountType.Student)
-                {
-                    //学生端收到含有非清屏的批注时，直接忽略
-                    if (paintObjects.Count(s => s.ToolType != ScreenBurshType.ClearScreen) > 0)
-                    {
-                        return;
-                    }
-                }
                 //构建成字典目的是为了知道发送人，目前流程无实际用处
                 Dictionary<string, List<PaintObject>> item = new Dictionary<string, List<PaintObject>>()
                 {
