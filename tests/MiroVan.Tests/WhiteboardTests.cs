@@ -71,7 +71,9 @@ namespace MiroVan.Tests
             var text = teacher.GenerateSendStr();
             RtsAPI.SendData(sessions[0], NIMRtsChannelType.kNIMRtsChannelTypeTcp, Marshal.StringToHGlobalAnsi(text), text.Length);
 
-            var strokes = await received.Task;
+            Assert.True(received.Task.Wait(5000));
+            var strokes = received.Task.Result;
+            sessions.ForEach(s => RtsAPI.Hangup(s, null));
             Assert.Equal(teacher.Values.Select(s => s.GetGenerateString()), strokes.Select(s => s.GetGenerateString()));
             // PaintCommand.ReDraw's cases; the pointer's end mark, put before the file's first item, is a pointer too.
             Assert.Equal(new[] { ScreenBurshType.Line, ScreenBurshType.Rectangle, ScreenBurshType.Ellipse, ScreenBurshType.ArrowLine, ScreenBurshType.Zimu, ScreenBurshType.Pointer, ScreenBurshType.Image },
