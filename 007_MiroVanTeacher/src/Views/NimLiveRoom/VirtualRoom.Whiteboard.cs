@@ -31,10 +31,10 @@ namespace MiroVan.Teacher.Views.NimLiveRoom
         /// </summary>
         private void InitWhiteboard()
         {
-            _paintCommand = new PaintCommand(WhiteboardCanvas) { CurrentToolType = LiveToolKit.DefaultScreenBurshType };
-            LiveToolKit.OnBurshTypeChanged += LiveToolKitOnBurshTypeChanged;
-            LiveToolKit.OnBrushChanged += (sender, args) => _paintCommand.Brush = args.ToolKit.Brush;
-            LiveToolKit.OnSizeChanged += (sender, args) => _paintCommand.BrushThickess = args.ToolKit.Size;
+            _paintCommand = new PaintCommand(WhiteboardCanvas) { CurrentToolType = ToolKit.DefaultScreenBurshType };
+            ToolKit.OnBurshTypeChanged += LiveToolKitOnBurshTypeChanged;
+            ToolKit.OnBrushChanged += (sender, args) => _paintCommand.Brush = args.ToolKit.Brush;
+            ToolKit.OnSizeChanged += (sender, args) => _paintCommand.BrushThickess = args.ToolKit.Size;
             WhiteboardCanvas.SizeChanged += (sender, args) => _paintCommand.CanvasSize = args.NewSize;
             WhiteboardCanvas.MouseLeftButtonDown += WhiteboardCanvasOnMouseLeftButtonDown;
             WhiteboardCanvas.MouseMove += WhiteboardCanvasOnMouseMove;
@@ -44,7 +44,7 @@ namespace MiroVan.Teacher.Views.NimLiveRoom
             _whiteboardSendTimer.Tick += (sender, args) => SendWhiteboardData(_paintCommand.GetSendData());
             if (!_isTeacher)
             {
-                LiveToolKit.Visibility = Visibility.Collapsed;
+                ToolKit.Visibility = Visibility.Collapsed;
                 SetWhiteboardAuthority(false);
             }
             Messenger.Default.Register<MessengerTransmissionModel>(this, ConfigurationHelper.WhiteboardJoinRoomSuccess, model => Dispatcher.Invoke(WhiteboardJoinRoomSuccess));
