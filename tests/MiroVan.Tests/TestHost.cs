@@ -41,6 +41,9 @@ namespace MiroVan.Tests
                 var baseDir = AppDomain.CurrentDomain.BaseDirectory;
                 File.Copy(Path.Combine(baseDir, "Config", "emojis.json"), baseDir + @"Config\emojis.json", true);
                 Environment.CurrentDirectory = WorkDir;
+                // Mono's HttpUtility looks its encoder up in System.Web's configuration, which then stands in
+                // for the tests' own (RequestBaseUrl and the other settings would be gone for later tests).
+                System.Web.Util.HttpEncoder.Current = new System.Web.Util.HttpEncoder();
                 // Mono has no PresentationCore. LivingCore declares an event of its BitmapImage (local
                 // video frames, which the NIM stand-in never sends): an empty type of that name lets it load.
                 AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
