@@ -1,9 +1,11 @@
 /*
  * The live room's class tools: the tool kit opens the document library (ImportFile), the sign-in
  * window (Sign) and the end-of-class comment/homework/courseware window (Courseware); a student is
- * shown the sign-in window when the teacher starts a sign-in.
+ * shown the sign-in window when the teacher starts a sign-in. The whiteboard (PaintCommand) shows the
+ * documents used until the room closes.
  */
 using System.Windows;
+using GalaSoft.MvvmLight.Messaging;
 using MiroVan.CommonHelper;
 using MiroVan.CommonHelper.ExceptionHandler;
 using MiroVan.Teacher.Hepler;
@@ -37,6 +39,7 @@ namespace MiroVan.Teacher.Views.NimLiveRoom
                         break;
                 }
             };
+            Closed += (sender, args) => Messenger.Default.Unregister(_paintCommand);
             // 学生端：老师发起签到
             MessengerHelper.MessengerRegister(this, ConfigurationHelper.NotifyStudentNeedToSignChanged, model => Dispatcher.Invoke(() =>
             {

@@ -23,6 +23,7 @@ namespace MiroVan.Teacher.Views.NimLiveRoom
         public VirtualRoom()
         {
             InitializeComponent();
+            InitWhiteboard();
             _viewModel = new NimTestViewModel(ExpandImage);
             DataContext = _viewModel;
             CameraPanel.SetDataContext(_viewModel.LiveCameraViewModel);
