@@ -6,8 +6,6 @@ using AgroaInvoke.Signal;
 using GalaSoft.MvvmLight.Messaging;
 using MiroVan.CommonHelper;
 using MiroVan.CommonHelper.ExceptionHandler;
-using MiroVan.IServices;
-using MiroVan.IServices.User;
 using MiroVan.ViewModel.LiveRoom;
 using MiroVan.ViewModel.UserControl;
 using Xunit;
@@ -38,10 +36,7 @@ namespace MiroVan.Tests
         [Fact]
         public async Task ChatSendsToTheLessonChannelAndNamesAStudentOnceLookedUp()
         {
-            await LogIn(Teacher, TeacherPassword);
-            var user = new UserInfoProviderBase();
-            await user.RefreshUserInfo(UserAccountType.Teacher, "token", Resolve<IUserService>());
-            UserInfoProviderBase.CurrentUser = user;
+            await SignIn(Teacher, TeacherPassword, UserAccountType.Teacher);
             Assert.Equal("", await EngineProvider.ReadyToOpenClass("L23", TakeClassType.FormalCourse));
 
             var student = new AgoraSignalEngine("app");

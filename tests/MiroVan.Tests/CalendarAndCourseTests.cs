@@ -10,7 +10,6 @@ using MiroVan.CommonHelper;
 using MiroVan.CommonHelper.ExceptionHandler;
 using MiroVan.IServices;
 using MiroVan.IServices.Course;
-using MiroVan.IServices.User;
 using MiroVan.Model.Course;
 using MiroVan.Services.PagingStrategy;
 using MiroVan.ViewModel.CommonView;
@@ -24,29 +23,10 @@ namespace MiroVan.Tests
 {
     public class CalendarAndCourseTests
     {
-        private static async Task SignInTeacher()
-        {
-            await LogIn(Teacher, TeacherPassword);
-            var user = new UserInfoProviderBase();
-            Assert.True((await user.RefreshUserInfo(UserAccountType.Teacher, "token", Resolve<IUserService>())).Success);
-            UserInfoProviderBase.CurrentUser = user;
-        }
-
-        /// <summary>Runs the action and returns the next tooltip text it sends (as the main window shows it).</summary>
-        private async Task<string> Tooltip(Action action)
-        {
-            var shown = new TaskCompletionSource<string>();
-            Messenger.Default.Register<MessengerTransmissionModel>(this, ConfigurationHelper.TokenWaterMarkTooltip, m => shown.TrySetResult(m.ShowMessage));
-            action();
-            var done = await Task.WhenAny(shown.Task, Task.Delay(10000));
-            Messenger.Default.Unregister(this);
-            return done == shown.Task ? shown.Task.Result : null;
-        }
-
         [Fact]
         public async Task CalendarLoadsFiveWeeksFromMondayAndNamesTheNearestClass()
         {
-            await SignInTeacher();
+            await SignIn(Teacher, TeacherPassword, UserAccountType.Teacher);
             var monday = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
             var calendar = new CurriculumViewModel();
             await calendar.GetTeacherCourseList(monday);
@@ -85,7 +65,7 @@ namespace MiroVan.Tests
         [Fact]
         public async Task UploadedHomeWorkAndCourseWareAreCommittedWithTheirWholeAddresses()
         {
-            await SignInTeacher();
+            await SignIn(Teacher, TeacherPassword, UserAccountType.Teacher);
             var file = Path.Combine(TestHost.WorkDir, "unit_2__words.docx");
             File.WriteAllText(file, "words");
             var oss = await AliOssHelper.CreateAliOssHelperSingleton();
@@ -99,7 +79,7 @@ namespace MiroVan.Tests
                 Raise(panel, "OnOnUploadCompleted", $"{panel.ButtonName}_{urls.Last()}");
             }
 
-            Assert.Equal("上传成功!", await Tooltip(() => popup.CommitCommand.Execute(null)));
+            Assert.Equal("上传成功!", (await After(ConfigurationHelper.TokenWaterMarkTooltip, () => popup.CommitCommand.Execute(null))).ShowMessage);
             var work = (await Page<HomeWorkModel>(new HomeWorkPaging(), 1, 10, P("Name", "unit_2"))).Single();
             var ware = (await Page<CourseWareModel>(new CourseWarePaging(), 1, 10, P("Name", "unit_2"))).Single();
             var courses = Resolve<ICourseService>();
@@ -115,7 +95,7 @@ namespace MiroVan.Tests
         [Fact]
         public async Task HomeWorkIsDeletedOnThePlatformOnceTheDeletionIsConfirmed()
         {
-            await SignInTeacher();
+            await SignIn(Teacher, TeacherPassword, UserAccountType.Teacher);
             Assert.True((await Resolve<ICourseService>().UploadHomeWork("k3", "L32", "预习报告", "预习第二课", "/files/work/h9.docx", 2)).Success);
             var homeWork = new HomeWorkViewModel();
             await homeWork.InitData(10);
@@ -124,7 +104,7 @@ namespace MiroVan.Tests
             homeWork.HomeWorkPanelViewModel.Single(p => p.HomeWorkModel.HomeWorkName == "预习报告").DeleteCommand.Execute(null);
             Messenger.Default.Unregister(this);
 
-            Assert.Equal("删除成功!", await Tooltip(() => confirmation.CommitCommand.Execute(null)));
+            Assert.Equal("删除成功!", (await After(ConfigurationHelper.TokenWaterMarkTooltip, () => confirmation.CommitCommand.Execute(null))).ShowMessage);
             Assert.DoesNotContain("预习报告", (await Page<HomeWorkModel>(new HomeWorkPaging(), 1, 10)).Select(w => w.HomeWorkName));
         }
     }

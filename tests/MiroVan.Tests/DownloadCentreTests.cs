@@ -61,13 +61,13 @@ namespace MiroVan.Tests
             var page = new DownLoadedViewModel();
             await page.Init(10);
             page.SearchKeyWords = "report-";
-            await Window.After(ConfigurationHelper.RefreshCourseWareListAndPagingToken, () => page.SearchCommand.Execute(null));
+            await ApiHost.After(ConfigurationHelper.RefreshCourseWareListAndPagingToken, () => page.SearchCommand.Execute(null));
             Assert.Equal(2, page.PagingViewModel.PagingInfo.TotalDataCount);
             Assert.Equal(new[] { "report-b.pdf", "report-a.pdf" }, page.DownLoadingPanelViewModels.Select(p => p.DownLoadingInfoModel.FileName));
 
             var file = ConfigurationHelper.DownLoadingDic + "/report-a.pdf";
             Assert.True(File.Exists(file));
-            Assert.Equal("删除成功!", (await Window.After(ConfigurationHelper.TokenWaterMarkTooltip, () => page.DownLoadingPanelViewModels[1].DeleteFileCommand.Execute(null))).ShowMessage);
+            Assert.Equal("删除成功!", (await ApiHost.After(ConfigurationHelper.TokenWaterMarkTooltip, () => page.DownLoadingPanelViewModels[1].DeleteFileCommand.Execute(null))).ShowMessage);
             Assert.False(File.Exists(file));
             await page.Init(10);
             Assert.Equal(new[] { "report-b.pdf" }, page.DownLoadingPanelViewModels.Select(p => p.DownLoadingInfoModel.FileName));

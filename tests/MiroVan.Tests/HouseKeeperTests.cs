@@ -1,9 +1,6 @@
-using System;
 using System.Linq;
 using System.Threading.Tasks;
-using GalaSoft.MvvmLight.Messaging;
 using MiroVan.CommonHelper;
-using MiroVan.CommonHelper.ExceptionHandler;
 using MiroVan.CommonHelper.FileOperator.FilDownLoad;
 using MiroVan.IServices.Course;
 using MiroVan.Model.Course;
@@ -15,32 +12,6 @@ using static MiroVan.Tests.ApiHost;
 
 namespace MiroVan.Tests
 {
-    /// <summary>
-    /// Plays the main window's part: confirms each TokenDeletePopup (its commit runs the sender's
-    /// action) and hands on the next message sent on a token.
-    /// </summary>
-    internal static class Window
-    {
-        public static async Task<MessengerTransmissionModel> After(string token, Action action)
-        {
-            var recipient = new object();
-            var message = new TaskCompletionSource<MessengerTransmissionModel>(TaskCreationOptions.RunContinuationsAsynchronously);
-            Messenger.Default.Register<MessengerTransmissionModel>(recipient, ConfigurationHelper.TokenDeletePopup,
-                m => (m.TransmissionData as InformationPopupViewModel)?.CommitCommand.Execute(null), true);
-            Messenger.Default.Register<MessengerTransmissionModel>(recipient, token, m => message.TrySetResult(m), true);
-            try
-            {
-                action();
-                Assert.Same(message.Task, await Task.WhenAny(message.Task, Task.Delay(TimeSpan.FromSeconds(10))));
-                return message.Task.Result;
-            }
-            finally
-            {
-                Messenger.Default.Unregister(recipient);
-            }
-        }
-    }
-
     public class HouseKeeperTests
     {
         [Fact]
@@ -52,17 +23,17 @@ namespace MiroVan.Tests
             var page = new CourseWareManagerViewModel();
             await page.InitData(10);
             page.SearchKeyWords = "管家课件";
-            await Window.After(ConfigurationHelper.RefreshCourseWareListAndPagingToken, () => page.SearchCommand.Execute(null));
+            await After(ConfigurationHelper.RefreshCourseWareListAndPagingToken, () => page.SearchCommand.Execute(null));
             Assert.Equal(3, page.TotalDataCount);
 
             var first = page.CourseWarePanelViewModels[0];
-            Assert.Equal("删除成功!", (await Window.After(ConfigurationHelper.TokenWaterMarkTooltip, () => first.DeleteCommand.Execute(null))).ShowMessage);
+            Assert.Equal("删除成功!", (await After(ConfigurationHelper.TokenWaterMarkTooltip, () => first.DeleteCommand.Execute(null))).ShowMessage);
             var left = await Page<CourseWareModel>(new CourseWarePaging(), 1, 10, P("Name", "管家课件"));
             Assert.Equal(2, left.Count);
             Assert.DoesNotContain(left, w => w.Id == first.CourseWareModel.Id);
 
             await page.InitData(10);
-            Assert.Equal("清除成功!", (await Window.After(ConfigurationHelper.TokenWaterMarkTooltip, () => page.ClearCurrentPageCommand.Execute(null))).ShowMessage);
+            Assert.Equal("清除成功!", (await After(ConfigurationHelper.TokenWaterMarkTooltip, () => page.ClearCurrentPageCommand.Execute(null))).ShowMessage);
             Assert.Empty(await Page<CourseWareModel>(new CourseWarePaging(), 1, 10, P("Name", "管家课件")));
         }
 
@@ -82,14 +53,14 @@ namespace MiroVan.Tests
             Assert.Contains(await core.GetPauseAndDownLoadingListAsync(), f => f.FileUrl == upload.FileUrl);
 
             page.SearchKeyWords = "管家作业";
-            await Window.After(ConfigurationHelper.RefreshCourseWareListAndPagingToken, () => page.SearchCommand.Execute(null));
+            await After(ConfigurationHelper.RefreshCourseWareListAndPagingToken, () => page.SearchCommand.Execute(null));
             Assert.Equal(2, page.TotalDataCount);
             var first = page.HomeWorkPanelViewModel[0];
-            Assert.Equal("删除成功!", (await Window.After(ConfigurationHelper.TokenWaterMarkTooltip, () => first.DeleteCommand.Execute(null))).ShowMessage);
+            Assert.Equal("删除成功!", (await After(ConfigurationHelper.TokenWaterMarkTooltip, () => first.DeleteCommand.Execute(null))).ShowMessage);
             Assert.Equal(new[] { page.HomeWorkPanelViewModel[1].HomeWorkModel.Id }, (await Page<HomeWorkModel>(new HomeWorkPaging(), 1, 10, P("Name", "管家作业"))).Select(w => w.Id));
 
             await page.InitData(10);
-            Assert.Equal("清除成功!", (await Window.After(ConfigurationHelper.TokenWaterMarkTooltip, () => page.ClearCurrentPageCommand.Execute(null))).ShowMessage);
+            Assert.Equal("清除成功!", (await After(ConfigurationHelper.TokenWaterMarkTooltip, () => page.ClearCurrentPageCommand.Execute(null))).ShowMessage);
             Assert.Empty(await Page<HomeWorkModel>(new HomeWorkPaging(), 1, 10, P("Name", "管家作业")));
         }
     }

@@ -11,10 +11,8 @@ using System.Windows.Threading;
 using GalaSoft.MvvmLight.Messaging;
 using MiroVan.CommonHelper;
 using MiroVan.CommonHelper.ExceptionHandler;
-using MiroVan.IServices;
 using MiroVan.IServices.Comment;
 using MiroVan.IServices.Course;
-using MiroVan.IServices.User;
 using MiroVan.Model.CommentManager;
 using MiroVan.Model.Course;
 using MiroVan.Services.PagingStrategy;
@@ -42,10 +40,7 @@ namespace MiroVan.Tests
         /// <summary>Logs in, sets the current user as the log-in does and enters the class (LiveGlobalInfoProvider.Init).</summary>
         private static async Task EnterClass(string account, string password, UserAccountType type, string courseId, string lesson)
         {
-            await LogIn(account, password);
-            var user = new UserInfoProviderBase(type, "token", Resolve<IUserService>());
-            Assert.True((await user.RefreshUserInfo(type)).Success);
-            UserInfoProviderBase.CurrentUser = user;
+            await SignIn(account, password, type);
             var entered = new TaskCompletionSource<GlobleInitResponseModel>();
             LiveGlobalInfoProvider.OnInitSuccessEvent += (s, e) => entered.TrySetResult(e);
             await LiveGlobalInfoProvider.Init(courseId, "课程", 1, lesson, TakeClassType.FormalCourse);
@@ -75,7 +70,7 @@ namespace MiroVan.Tests
         private static FileUploadWithTranscodingViewModel Row() => new FileUploadWithTranscodingViewModel("L11", LiveRoomFilePanelState.WaitForUpload);
 
         private static async Task<FileSaveInfo> Use(System.Windows.Input.ICommand use) =>
-            (FileSaveInfo)(await Window.After(ConfigurationHelper.LiveRoomUseImage, () => use.Execute(null))).TransmissionData;
+            (FileSaveInfo)(await After(ConfigurationHelper.LiveRoomUseImage, () => use.Execute(null))).TransmissionData;
 
         [Fact]
         public async Task TwoUploadsAreTranscodedAndDownloadedEachOnItsOwnRowAndOtherTypesAreRefused()
@@ -119,7 +114,7 @@ namespace MiroVan.Tests
             Assert.Same(used, await Use(item.UseCommand));
 
             var missing = new HistoryCourseWareItemViewModel { DocTrans = new DocTransInfo() };
-            var notice = await Window.After(ConfigurationHelper.TokenLiveInfoPopup, () => missing.UseCommand.Execute(null));
+            var notice = await After(ConfigurationHelper.TokenLiveInfoPopup, () => missing.UseCommand.Execute(null));
             Assert.Equal("未获取到该文件信息", ((CommonMessageModel)notice.TransmissionData).Message);
             Assert.True(missing.IsEnable);
         }
@@ -134,7 +129,7 @@ namespace MiroVan.Tests
                 StudentInfos = new List<SignStudentInfo> { new SignStudentInfo { UserId = "s1", IsSign = true }, new SignStudentInfo { UserId = "s2", UserName = "小红" } }
             };
             // What TeacherSignViewModel does when its count-down stops; ChatAndHouseKeeper shows the SignRecordPanel sent.
-            var panel = await Window.After(ConfigurationHelper.NotifyToShowSignInfo, () => new SignRecordCommand("L11").AddRecord(record));
+            var panel = await After(ConfigurationHelper.NotifyToShowSignInfo, () => new SignRecordCommand("L11").AddRecord(record));
             Assert.Equal("小红", ((SignRecordPanelViewModel)panel.TransmissionData).NotSignUserInfo.Single().UserName);
             Assert.Same(record, (await new SignRecordCommand("L11").InitFile()).Single());
             Assert.Empty(await new SignRecordCommand("L23").InitFile());
@@ -151,7 +146,7 @@ namespace MiroVan.Tests
             tipOff.TipOffCommand.Execute(null);
             Assert.Equal("请输入举报内容", tipOff.PromptInfo);
             tipOff.Content = "上课一直在打电话";
-            await Window.After(ConfigurationHelper.LiveTipOffSuccess, () => tipOff.TipOffCommand.Execute(null));
+            await After(ConfigurationHelper.LiveTipOffSuccess, () => tipOff.TipOffCommand.Execute(null));
         }
 
         [Fact]
@@ -164,9 +159,9 @@ namespace MiroVan.Tests
             var today = DateTime.Today;
             LiveGlobalInfoProvider.TeacherId = (await Resolve<ICurriculumService>().GetStudentCurriculumOnClassing(today, today.AddDays(1))).Result.Single(c => c.id == "L23").teacherId;
             var gift = new GiftViewModel { SelectedGiftId = "g1" };
-            Assert.Equal("g1", (await Window.After(ConfigurationHelper.StudentGivingGiftSuccess, () => gift.GivingGiftCommand.Execute(null))).TransmissionData);
+            Assert.Equal("g1", (await After(ConfigurationHelper.StudentGivingGiftSuccess, () => gift.GivingGiftCommand.Execute(null))).TransmissionData);
             gift.SelectedGiftId = "g3";
-            var refused = await Window.After(ConfigurationHelper.TokenLiveInfoPopup, () => gift.GivingGiftCommand.Execute(null));
+            var refused = await After(ConfigurationHelper.TokenLiveInfoPopup, () => gift.GivingGiftCommand.Execute(null));
             Assert.Equal("礼物赠送失败：小马币不足", ((CommonMessageModel)refused.TransmissionData).Message);
         }
 
@@ -183,7 +178,7 @@ namespace MiroVan.Tests
             window.CommentCommitCommand.Execute(null);
             Assert.Equal("请至少选择一位同学进行操作！", window.ErrorInfo);
             window.CommentUserPanel.Single().IsChecked = true;
-            Assert.Equal("评论成功!", (await Window.After(ConfigurationHelper.TokenWaterMarkTooltip, () => window.CommentCommitCommand.Execute(null))).ShowMessage);
+            Assert.Equal("评论成功!", (await After(ConfigurationHelper.TokenWaterMarkTooltip, () => window.CommentCommitCommand.Execute(null))).ShowMessage);
 
             // Homework: what FileUploadingPanelViewModel.UploadAction does once its (WPF) OpenFileDialog has given the file.
             var homework = window.FileUploadingPanelViewModels.First(p => p.ButtonName == "作业");
@@ -191,14 +186,14 @@ namespace MiroVan.Tests
             foreach (var raise in new[] { "OnOnUploadStarted", "OnOnUploadCompleted" })
                 typeof(FileUploadingPanelViewModel).GetMethod(raise, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(homework, raise == "OnOnUploadStarted" ? null : new object[] { "作业_" + url });
             window.HomeWorkDecrbe = "完成课后练习";
-            Assert.Equal("上传成功!", (await Window.After(ConfigurationHelper.TokenWaterMarkTooltip, () => window.HomeWorkCommitCommand.Execute(null))).ShowMessage);
+            Assert.Equal("上传成功!", (await After(ConfigurationHelper.TokenWaterMarkTooltip, () => window.HomeWorkCommitCommand.Execute(null))).ShowMessage);
 
             // Courseware: the document used in class, chosen on the panel, is submitted with its source address.
             window.CourseWareCommitCommand.Execute(null);
             Assert.Equal("未 上传/选择 课件，不能提交！", window.ErrorInfo);
             var choice = window.GetAddedCourseWareChoosingViewModel().Single(c => c.CourseWareName == "used.pdf");
             choice.IsChecked = true;
-            Assert.Equal("上传成功!", (await Window.After(ConfigurationHelper.TokenWaterMarkTooltip, () => window.CourseWareCommitCommand.Execute(null))).ShowMessage);
+            Assert.Equal("上传成功!", (await After(ConfigurationHelper.TokenWaterMarkTooltip, () => window.CourseWareCommitCommand.Execute(null))).ShowMessage);
             Assert.Equal(File.ReadAllBytes(pdf), await new HttpClient().GetByteArrayAsync(choice.SourcePath));
 
             var courses = Resolve<ICourseService>();
@@ -219,7 +214,7 @@ namespace MiroVan.Tests
             comment.SubmitCommentCommand.Execute(null);
             Assert.Equal("评论内容不能为空！", comment.ErrorInfo);
             comment.Content = "讲解清楚";
-            Assert.Equal("评论成功!", (await Window.After(ConfigurationHelper.TokenWaterMarkTooltip, () => comment.SubmitCommentCommand.Execute(null))).ShowMessage);
+            Assert.Equal("评论成功!", (await After(ConfigurationHelper.TokenWaterMarkTooltip, () => comment.SubmitCommentCommand.Execute(null))).ShowMessage);
 
             await LogIn(Teacher, TeacherPassword);
             var received = (await Page<StudentToMeCommentModel>(new StudentToMeCommentPaging(), 1, 10)).First();

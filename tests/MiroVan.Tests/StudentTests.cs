@@ -1,11 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using GalaSoft.MvvmLight.Messaging;
 using MiroVan.CommonHelper;
-using MiroVan.CommonHelper.ExceptionHandler;
-using MiroVan.IServices;
-using MiroVan.IServices.User;
 using MiroVan.ViewModel;
 using MiroVan.ViewModel.UserControl;
 using Xunit;
@@ -35,7 +31,7 @@ namespace MiroVan.Tests
         public async Task TheClassInProgressIsOfferedForChoice()
         {
             var window = await StudentWindow();
-            await Next(ConfigurationHelper.TokenStudentClassChoosing, () => window.StartClassCommand.Execute(null));
+            await After(ConfigurationHelper.TokenStudentClassChoosing, () => window.StartClassCommand.Execute(null));
             var offered = window.ClassChoosingViewModels.Single();
             Assert.Equal(new[] { "L23", "初一英语阅读" }, new[] { offered.Id, offered.CourseName });
             Assert.Matches(@"^\d\d:\d\d - \d\d:\d\d$", offered.ClassTimeSpan);
@@ -46,11 +42,11 @@ namespace MiroVan.Tests
         {
             var window = await StudentWindow();
             Server.ExpireTokens(true);
-            var popup = (InformationPopupViewModel)(await Next(ConfigurationHelper.StudentTokenPopupInfo, () => window.StartClassCommand.Execute(null))).TransmissionData;
+            var popup = (InformationPopupViewModel)(await After(ConfigurationHelper.StudentTokenPopupInfo, () => window.StartClassCommand.Execute(null))).TransmissionData;
             Assert.Equal("登录状态过期，或被踢下线，请重新登录", popup.InfomationText);
 
             await LogIn(Teacher, TeacherPassword);
-            popup = (InformationPopupViewModel)(await Next(ConfigurationHelper.StudentTokenPopupInfo, () => window.StartClassCommand.Execute(null))).TransmissionData;
+            popup = (InformationPopupViewModel)(await After(ConfigurationHelper.StudentTokenPopupInfo, () => window.StartClassCommand.Execute(null))).TransmissionData;
             Assert.Equal("当前没有正在上的课程！", popup.InfomationText);
             Assert.True(popup.IsOpen);
             popup.CommitCommand.Execute(null);
@@ -60,23 +56,8 @@ namespace MiroVan.Tests
         /// <summary>Logs in as the student and sets the current user as the log-in does.</summary>
         private static async Task<StudentMainWindowViewModel> StudentWindow()
         {
-            await LogIn(Student, StudentPassword);
-            var user = new UserInfoProviderBase();
-            Assert.True((await user.RefreshUserInfo(UserAccountType.Student, "token", Resolve<IUserService>())).Success);
-            UserInfoProviderBase.CurrentUser = user;
+            await SignIn(Student, StudentPassword, UserAccountType.Student);
             return new StudentMainWindowViewModel();
-        }
-
-        private static async Task<MessengerTransmissionModel> Next(string token, Action act)
-        {
-            var got = new TaskCompletionSource<MessengerTransmissionModel>();
-            var me = new object();
-            Messenger.Default.Register<MessengerTransmissionModel>(me, token, m => got.TrySetResult(m));
-            act();
-            await Task.WhenAny(got.Task, Task.Delay(10000));
-            Messenger.Default.Unregister(me);
-            Assert.True(got.Task.IsCompleted, token);
-            return got.Task.Result;
         }
     }
 }

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using GalaSoft.MvvmLight.Messaging;
 using MiroVan.CommonHelper;
 using MiroVan.CommonHelper.ExceptionHandler;
-using MiroVan.IServices;
 using MiroVan.IServices.Base;
 using MiroVan.IServices.User;
 using MiroVan.Model.UserLogin;
@@ -87,10 +86,7 @@ namespace MiroVan.Tests
         [Fact]
         public async Task LiveStartUpLogsInToImLoadsDocumentsAndTheLessonThenReportsSuccess()
         {
-            await LogIn(Teacher, TeacherPassword);
-            var user = new UserInfoProviderBase(UserAccountType.Teacher, "token", Resolve<IUserService>());
-            Assert.True((await user.RefreshUserInfo(UserAccountType.Teacher)).Success);
-            UserInfoProviderBase.CurrentUser = user;
+            await SignIn(Teacher, TeacherPassword, UserAccountType.Teacher);
             // A document uploaded earlier for this course (a two-page PDF).
             var pdf = Path.Combine(TestHost.WorkDir, "lesson.pdf");
             File.WriteAllText(pdf, "%PDF-1.4\n1 0 obj << /Type /Page >> endobj\n2 0 obj << /Type /Page >> endobj\n%%EOF\n");
