@@ -46,18 +46,8 @@ namespace MiroVan.Teacher
             this.MessengerRegister<SiteInfo>(ConfigurationHelper.MainFrameToken, Navigate);
             this.MessengerRegister<string>(ConfigurationHelper.TokenExceptionHandler,
                 message => Application.Current.Invoke(() => this.ShowMessageAsync("", message)));
-            MessengerHelper.MessengerRegister(this, ConfigurationHelper.TokenWaterMarkTooltip, model =>
-            {
-                Application.Current.Invoke(() =>
-                {
-                    if (model.TransmissionData != null)
-                    {
-                        WaterMarkTooltipPopup.DurationTimeSpan = Convert.ToInt32(model.TransmissionData);
-                    }
-                    WaterMarkTooltipPopup.TooltipLabel.Content = model.ShowMessage;
-                    WaterMarkTooltipPopup.TooltipPopup.IsOpen = true;
-                });
-            });
+            MessengerHelper.MessengerRegister(this, ConfigurationHelper.TokenWaterMarkTooltip,
+                model => Application.Current.Invoke(() => WaterMarkTooltipPopup.Show(model)));
             //确认框：确定时执行发送方设置的动作
             MessengerHelper.MessengerRegister(this, ConfigurationHelper.TokenDeletePopup, model =>
             {

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
+using MiroVan.CommonHelper.ExceptionHandler;
 using MiroVan.Teacher.Hepler;
 using MiroVan.ViewModel.NimLiveRoom.PopupPanel;
 
@@ -30,6 +31,19 @@ namespace MiroVan.Teacher.CustomUserControl.Popup
         }
 
         private int _durationTimeSpan;
+
+        /// <summary>
+        /// 显示TokenWaterMarkTooltip消息：ShowMessage为内容，TransmissionData（若有）为淡出毫秒数
+        /// </summary>
+        public void Show(MessengerTransmissionModel model)
+        {
+            if (model.TransmissionData != null)
+            {
+                DurationTimeSpan = Convert.ToInt32(model.TransmissionData);
+            }
+            TooltipLabel.Content = model.ShowMessage;
+            TooltipPopup.IsOpen = true;
+        }
 
         /// <summary>
         /// 窗体显示，然后淡出，淡出结束自动关闭
