@@ -74,7 +74,13 @@ namespace MiroVanServer
                     HttpListenerContext context;
                     try { context = _listener.GetContext(); }
                     catch (Exception) { return; }
-                    lock (_gate) Answer(context);
+                    // Each request on its own thread: a paused download (a reader that stops reading) holds only its own,
+                    // and a reader that goes away ends only its own answer.
+                    ThreadPool.QueueUserWorkItem(_ =>
+                    {
+                        try { Answer(context); }
+                        catch (Exception) { context.Response.Abort(); }
+                    });
                 }
             }) { IsBackground = true }.Start();
         }
@@ -90,7 +96,7 @@ namespace MiroVanServer
 
         private void Answer(HttpListenerContext context)
         {
-            var path = context.Request.Url.AbsolutePath;
+            var path = Uri.UnescapeDataString(context.Request.Url.AbsolutePath);
             if (path.StartsWith("/files/"))
             {
                 ServeFile(context, path.Substring("/files/".Length));
@@ -103,18 +109,21 @@ namespace MiroVanServer
                 Func<Call, JToken> route;
                 if (!_routes.TryGetValue(path, out route)) throw new ApiError("接口不存在", "10404", 404);
                 var call = new Call { Form = ReadForm(context.Request) };
-                if (!Open.Contains(path))
+                lock (_gate)
                 {
-                    Token token;
-                    var raw = context.Request.Headers["Authorization"] ?? "";
-                    if (!_tokens.TryGetValue(raw, out token) || token.Refresh || token.Expires < DateTime.UtcNow)
-                        throw new ApiError("登录已过期，请重新登录", "10401");
-                    call.User = Find("users", token.UserId);
+                    if (!Open.Contains(path))
+                    {
+                        Token token;
+                        var raw = context.Request.Headers["Authorization"] ?? "";
+                        if (!_tokens.TryGetValue(raw, out token) || token.Refresh || token.Expires < DateTime.UtcNow)
+                            throw new ApiError("登录已过期，请重新登录", "10401");
+                        call.User = Find("users", token.UserId);
+                    }
+                    var result = route(call);
+                    body = Bare.Contains(path)
+                        ? result
+                        : new JObject { ["success"] = true, ["reason"] = "成功", ["result"] = result };
                 }
-                var result = route(call);
-                body = Bare.Contains(path)
-                    ? result
-                    : new JObject { ["success"] = true, ["reason"] = "成功", ["result"] = result };
             }
             catch (ApiError e)
             {
@@ -401,7 +410,7 @@ namespace MiroVanServer
             {
                 ["fromName"] = Name(Find("users", S(x["fromId"]))), ["fromAvatar"] = Find("users", S(x["fromId"]))?["avatar"],
                 ["toName"] = Name(Find("users", S(x["toId"]))), ["toAvatar"] = Find("users", S(x["toId"]))?["avatar"],
-                ["targetName"] = Find("courses", S(x["courseId"]))?["title"]
+                ["targetName"] = Find("courses", S(x["courseId"]))?["title"], ["replyContent"] = x["replyContent"] ?? ""
             })), c);
             return new JObject { ["success"] = true, ["reason"] = "成功", ["datas"] = page["records"], ["total"] = page["total"] };
         }

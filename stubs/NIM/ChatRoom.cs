@@ -1,7 +1,8 @@
 // Plain stand-in for the NIM SDK's chat room (NIMChatRoom): log-in with the ticket of
 // NIM.Plugin.ChatRoom, sending, exit. A message sent to a room this client is in is
 // acknowledged to SendMessageHandler and delivered to ReceiveMessageHandler, as the room's
-// server relays it; callbacks come off the caller's thread.
+// server relays it, with the sender's account, nick and icon of its log-in; callbacks come off
+// the caller's thread.
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using NIM;
@@ -84,6 +85,8 @@ namespace NIMChatRoom
             var ok = Rooms.TryGetValue(roomId, out member);
             message.RoomId = roomId;
             message.SenderId = member?.AccountId;
+            message.SenderNickName = member?.Nick;
+            message.SenderAvator = member?.MemberIcon;
             ClientAPI.Later(() =>
             {
                 SendMessageHandler?.Invoke(roomId, ok ? ResponseCode.kNIMResSuccess : ResponseCode.kNIMResForbidden, message);

@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using MiroVan.CommonHelper;
 using MiroVan.CommonHelper.FileOperator.FilDownLoad;
@@ -7,6 +10,7 @@ using MiroVan.Model.Course;
 using MiroVan.Services.PagingStrategy;
 using MiroVan.ViewModel.QuadeTia;
 using MiroVan.ViewModel.UserControl;
+using MiroVan.ViewModel.ViewModelHelper;
 using Xunit;
 using static MiroVan.Tests.ApiHost;
 
@@ -35,6 +39,39 @@ namespace MiroVan.Tests
             await page.InitData(10);
             Assert.Equal("清除成功!", (await After(ConfigurationHelper.TokenWaterMarkTooltip, () => page.ClearCurrentPageCommand.Execute(null))).ShowMessage);
             Assert.Empty(await Page<CourseWareModel>(new CourseWarePaging(), 1, 10, P("Name", "管家课件")));
+        }
+
+        [Fact]
+        public async Task ACourseWareWithAChineseNameIsDownloadedWholeAndAPauseHoldsNoOtherCall()
+        {
+            await SignIn(Teacher, TeacherPassword, UserAccountType.Teacher);
+            var file = Path.Combine(TestHost.WorkDir, "第2课_板书.pdf");
+            var content = Enumerable.Range(0, 8 << 20).Select(i => (byte)(i % 251)).ToArray();
+            File.WriteAllBytes(file, content);
+            var url = $"{ConfigurationHelper.RequestBaseUrl}/files/" + await (await AliOssHelper.CreateAliOssHelperSingleton()).UploadFileAsync("t1", file, "k3", null, new CancellationTokenSource());
+            Assert.True((await Resolve<ICourseService>().UploadCourseWare("k3", "L32", "第2课_板书.pdf", url, 2)).Success);
+            var page = new CourseWareManagerViewModel();
+            await page.InitData(10);
+            var ware = page.CourseWarePanelViewModels.Single(p => p.CourseWareModel.CourseWare == "第2课_板书.pdf").CourseWareModel;
+
+            // CourseWarePanelViewModel's DownLoadCommand, without its (WPF) start and end tooltips; paused as it starts.
+            var downLoader = new FileDownLoader(ware.FileUrl);
+            var paused = new TaskCompletionSource<bool>();
+            var completed = new TaskCompletionSource<bool>();
+            downLoader.OnStartDownLoad += (s, e) => { if (!paused.Task.IsCompleted) downLoader.Pause(); };
+            downLoader.OnDownLoadPaused += (s, e) => paused.TrySetResult(true);
+            downLoader.OnCompleted += (s, e) => completed.TrySetResult(true);
+            await downLoader.StartDownLoad();
+            Assert.Same(paused.Task, await Task.WhenAny(paused.Task, Task.Delay(10000)));
+            var courses = new CouseItemPaging().GetProviderPageingInfoAsync(1, 10, P("status", "2"));
+            Assert.Same(courses, await Task.WhenAny(courses, Task.Delay(10000)));
+            Assert.True(courses.Result.Success);
+
+            await Task.Delay(200);
+            await downLoader.Resume();
+            Assert.Same(completed.Task, await Task.WhenAny(completed.Task, Task.Delay(20000)));
+            Assert.Equal(content, File.ReadAllBytes(ConfigurationHelper.DownLoadingDic + "/" + downLoader.GetFileName()));
+            Assert.True((await Resolve<ICourseService>().DeleteCourseWareById(ware.Id)).Success);
         }
 
         [Fact]

@@ -11,6 +11,7 @@ using System.Windows.Threading;
 using GalaSoft.MvvmLight.Messaging;
 using MiroVan.CommonHelper;
 using MiroVan.CommonHelper.ExceptionHandler;
+using MiroVan.IServices;
 using MiroVan.IServices.Comment;
 using MiroVan.IServices.Course;
 using MiroVan.Model.CommentManager;
@@ -18,6 +19,7 @@ using MiroVan.Model.Course;
 using MiroVan.Services.PagingStrategy;
 using MiroVan.ViewModel.NimLiveRoom;
 using MiroVan.ViewModel.NimLiveRoom.PopupPanel;
+using MiroVan.ViewModel.NimLiveRoom.Request;
 using MiroVan.ViewModel.UserControl;
 using MiroVan.ViewModel.ViewModelHelper;
 using NIM.DocTransition;
@@ -35,6 +37,8 @@ namespace MiroVan.Tests
     /// </summary>
     public class LiveClassToolsTests : IDisposable
     {
+        public LiveClassToolsTests() => TestHost.Start();
+
         public void Dispose() => LiveGlobalInfoProvider.DocumentList.Clear();
 
         /// <summary>Logs in, sets the current user as the log-in does and enters the class (LiveGlobalInfoProvider.Init).</summary>
@@ -204,6 +208,35 @@ namespace MiroVan.Tests
             Assert.True((await courses.DeleteCourseWareById(ware.Id)).Success);
             Assert.True((await Resolve<ICommentService>().DeleteComment(comment.Id)).Success);
             Assert.Equal(new[] { url, choice.SourcePath, "课堂表现很好" }, new[] { work.UploadFileUrl, ware.FileUrl, comment.CommentContent });
+        }
+
+        [Fact]
+        public async Task AChatTextReachesTheRoomUnderTheSendersName()
+        {
+            await EnterClass(Teacher, TeacherPassword, UserAccountType.Teacher, "k2", "L23");
+            // ChatRoomViewModel.InitChatRoomSdk, its auth callback and SendPlainTextMessage, over LivingCore.
+            var user = UserInfoProviderBase.CurrentUser.UserBaseInfo;
+            var entered = new TaskCompletionSource<NIM.ResponseCode>();
+            var received = new TaskCompletionSource<NIMChatRoom.Message>();
+            NIMChatRoom.ChatRoomLoginDelegate login = (step, code, room, member) => entered.TrySetResult(code);
+            NIMChatRoom.ChatRoomApi.ReceiveMessageDelegate receive = (room, message) => received.TrySetResult(message);
+            LivingCore.InitChatRoom();
+            LivingCore.SetLoginCallBack(login);
+            LivingCore.SetRecivedMessagedCallBack(receive);
+            try
+            {
+                LivingCore.GetChatRoomAuth(10001, (code, auth) => LivingCore.ChatRoomLogin(10001, auth, user.avatar, user.realName));
+                Assert.Equal(NIM.ResponseCode.kNIMResSuccess, await entered.Task);
+                LivingCore.SendCustomMessage(10001, new CustomMessageModel<string> { MessageType = MessageType.PlainText, MessageContent = "请打开课本" });
+                Assert.Same(received.Task, await Task.WhenAny(received.Task, Task.Delay(10000)));
+                Assert.Equal(new[] { "请打开课本", "王芳", user.avatar }, new[] { received.Task.Result.MessageAttachment, received.Task.Result.SenderNickName, received.Task.Result.SenderAvator });
+            }
+            finally
+            {
+                LivingCore.ReleaseLoginCallBack(login);
+                LivingCore.ReleaseRecivedMessagedCallBack(receive);
+                LivingCore.LeaveChatRoom(10001);
+            }
         }
 
         [Fact]

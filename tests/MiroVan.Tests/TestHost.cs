@@ -19,6 +19,7 @@ namespace MiroVan.Tests
         private static readonly object Gate = new object();
         private static bool _started;
         private static Assembly _presentationCore;
+        private static Assembly _presentationFramework;
 
         public static string WorkDir { get; private set; }
 
@@ -46,8 +47,10 @@ namespace MiroVan.Tests
                 System.Web.Util.HttpEncoder.Current = new System.Web.Util.HttpEncoder();
                 // Mono has no PresentationCore. LivingCore declares an event of its BitmapImage (local
                 // video frames, which the NIM stand-in never sends): an empty type of that name lets it load.
+                // Nor PresentationFramework: the comment rows' border Thickness, set and never read here.
                 AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
                 {
+                    if (e.Name.StartsWith("PresentationFramework,")) return _presentationFramework ?? (_presentationFramework = Thickness());
                     if (!e.Name.StartsWith("PresentationCore,")) return null;
                     if (_presentationCore != null) return _presentationCore;
                     var assembly = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("PresentationCore"), AssemblyBuilderAccess.Run);
@@ -57,6 +60,16 @@ namespace MiroVan.Tests
                 ApplicationStart.OnStart();
                 _started = true;
             }
+        }
+
+        /// <summary>A PresentationFramework of one struct, System.Windows.Thickness(left, top, right, bottom).</summary>
+        private static Assembly Thickness()
+        {
+            var assembly = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("PresentationFramework"), AssemblyBuilderAccess.Run);
+            var type = assembly.DefineDynamicModule("PresentationFramework").DefineType("System.Windows.Thickness", TypeAttributes.Public | TypeAttributes.Sealed, typeof(ValueType));
+            type.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, new[] { typeof(double), typeof(double), typeof(double), typeof(double) }).GetILGenerator().Emit(OpCodes.Ret);
+            type.CreateType();
+            return assembly;
         }
     }
 }

@@ -80,6 +80,23 @@ namespace MiroVan.Tests
         }
 
         [Fact]
+        public void ClearEmptiesTheTeachersBoardAndTheStudentsThatReceivesIt()
+        {
+            var teacher = new PaintRecorder();
+            var student = new PaintRecorder();
+            teacher.Add(new List<PaintObject> { Stroke(ScreenBurshType.Line, OperatorType.DrawStart, 0.1f), Stroke(ScreenBurshType.Line, OperatorType.DrawEnd, 0.2f) });
+            // PaintCommand.DealRecivedData keeps the strokes the student receives.
+            student.Values.AddRange(Parse(student, teacher.GenerateSendStr()));
+            // LiveToolKit's ClearButton raises Clear: VirtualRoom calls PaintCommand.Clear, then sends GetClearData's object.
+            teacher.Clear();
+            var received = Parse(student, new SharpPaintObject { ToolType = ScreenBurshType.Clear }.GetGenerateString()).Single();
+            // PaintCommand.ReadDataFromQueueToDeal clears the student's board on a Clear item.
+            Assert.Equal(ScreenBurshType.Clear, received.ToolType);
+            student.Clear();
+            Assert.Equal(new[] { 0, 0 }, new[] { teacher.Count, student.Count });
+        }
+
+        [Fact]
         public void ASyncAnswerSendsTheBoardBetweenMarksForTheAskersAndHoldsNewStrokesTillItEnds()
         {
             var teacher = new PaintRecorder();

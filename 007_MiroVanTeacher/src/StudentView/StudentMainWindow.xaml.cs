@@ -274,7 +274,16 @@ namespace MiroVan.Teacher.StudentView
 
         private void MessengerRegister()
         {
-            MessengerHelper.MessengerRegister(this, ConfigurationHelper.TokenWaterMarkTooltip, WaterMarkTooltipPopup.Show);
+            MessengerHelper.MessengerRegister(this, ConfigurationHelper.TokenWaterMarkTooltip,
+                model =>
+                {
+                    if (model.TransmissionData != null)
+                    {
+                        WaterMarkTooltipPopup.DurationTimeSpan = Convert.ToInt32(model.TransmissionData);
+                    }
+                    WaterMarkTooltipPopup.TooltipLabel.Content = model.ShowMessage;
+                    WaterMarkTooltipPopup.TooltipPopup.IsOpen = true;
+                });
 
             MessengerHelper.MessengerRegister(this, ConfigurationHelper.StudentTokenPopupInfo,
                 model =>

@@ -8,7 +8,6 @@ using System.Windows;
 using MiroVan.CommonHelper;
 using MiroVan.CommonHelper.ExceptionHandler;
 using MiroVan.Infrastructure.DI;
-using MiroVan.IServices;
 using MiroVan.IServices.Comment;
 using MiroVan.Model.CommentManager;
 using MiroVan.Services.PagingStrategy;
@@ -24,7 +23,6 @@ namespace MiroVan.ViewModel.CommentManager
     {
         #region 变量
         private ICommentService _commentService;
-        private readonly IPagingService _pagingService;
         #endregion
 
         #region 属性
@@ -40,17 +38,9 @@ namespace MiroVan.ViewModel.CommentManager
 
 
         #endregion
-        public StudentToMeCommentViewModel() : this(new StudentToMeCommentPaging())
-        {
-        }
-
-        /// <summary>
-        /// 家长评论列表用 ParentsToMeCommentPaging，回复和删除回复相同
-        /// </summary>
-        protected StudentToMeCommentViewModel(IPagingService pagingService)
+        public StudentToMeCommentViewModel()
         {
             _commentService = IocManager.Current.ResolveOptional<ICommentService>();
-            _pagingService = pagingService;
             InitPage();
         }
         /// <summary>
@@ -60,7 +50,7 @@ namespace MiroVan.ViewModel.CommentManager
         private void InitPage(params KeyValuePair<string, string>[] paramList)
         {
             //分页组件
-            this.PagingViewModel = new PagingViewModel<StudentToMeCommentModel>(_pagingService, ConfigurationHelper.RefreshListToken, model =>
+            this.PagingViewModel = new PagingViewModel<StudentToMeCommentModel>(new StudentToMeCommentPaging(), ConfigurationHelper.RefreshListToken, model =>
             {
                 if (model.Success)
                 {

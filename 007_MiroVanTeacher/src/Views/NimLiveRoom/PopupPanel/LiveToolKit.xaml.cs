@@ -106,6 +106,9 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.PopupPanel
                     case "Undo":
                         RaiseOnBurshTypeChanged(ScreenBurshType.Undo);
                         break;
+                    case "ClearButton":
+                        RaiseOnBurshTypeChanged(ScreenBurshType.Clear);
+                        break;
                     case "ScreenShotSave":
                         RaiseOnBurshTypeChanged(ScreenBurshType.SaveDeskTopPicture);
                         break;
@@ -147,6 +150,7 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.PopupPanel
             {
                 case ScreenBurshType.Pointer:
                 case ScreenBurshType.Undo:
+                case ScreenBurshType.Clear:
                 case ScreenBurshType.SaveDeskTopPicture:
                 case ScreenBurshType.Setting:
                 case ScreenBurshType.ImportFile:
