@@ -23,6 +23,7 @@ namespace AgroaInvoke
         /// </summary>
         private readonly string _appId;
         private IntPtr _audioDeviceManager;
+        private bool _disposed;
 
         public IntPtr AudioDeviceManager
         {
@@ -438,6 +439,16 @@ namespace AgroaInvoke
         /// </summary>
         protected virtual void Dispose(bool bDisposing)
         {
+            if (_disposed)
+            {
+                return;
+            }
+            _disposed = true;
+            if (_audioDeviceManager != IntPtr.Zero)
+            {
+                CallReleaseAudioDeviceManager(_audioDeviceManager);
+                _audioDeviceManager = IntPtr.Zero;
+            }
             if (_rtcEngine != IntPtr.Zero && _eventHandler != IntPtr.Zero)
             {
                 DisposeEngine(_rtcEngine, _eventHandler, AgroaEventHandler.EventContainer);
