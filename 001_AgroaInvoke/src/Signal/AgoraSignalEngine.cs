@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Runtime.Remoting.Channels;
 using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using MiroVan.CommonHelper;
@@ -101,7 +102,7 @@ namespace AgroaInvoke.Signal
         /// <param name="token">Token</param>
         public void Login(string account, string token)
         {
-            CallLogin(_agoraSignalEngine, _appId, (UIntPtr)_appId.Length, account, (UIntPtr)account.Length, token, (UIntPtr)token.Length, 0, "", (UIntPtr)0);
+            CallLogin(_agoraSignalEngine, _appId, (UIntPtr)_appId.Length, account, (UIntPtr)Encoding.Default.GetByteCount(account), token, (UIntPtr)token.Length, 0, "", (UIntPtr)0);
         }
         /// <summary>
         /// 登录
@@ -112,11 +113,11 @@ namespace AgroaInvoke.Signal
         /// <param name="retryCount">重试次数</param>
         public void Login(string account, string token, int retryTime, int retryCount)
         {
-            CallLogin2(_agoraSignalEngine, _appId, (UIntPtr)_appId.Length, account, (UIntPtr)account.Length, token, (UIntPtr)token.Length, 0, "", (UIntPtr)0, retryTime, retryCount);
+            CallLogin2(_agoraSignalEngine, _appId, (UIntPtr)_appId.Length, account, (UIntPtr)Encoding.Default.GetByteCount(account), token, (UIntPtr)token.Length, 0, "", (UIntPtr)0, retryTime, retryCount);
         }
         public void ChannelJoin(string channelName)
         {
-            CallchannelJoin(_agoraSignalEngine, channelName, (UIntPtr)channelName.Length);
+            CallchannelJoin(_agoraSignalEngine, channelName, (UIntPtr)Encoding.Default.GetByteCount(channelName));
         }
         /// <summary>
         /// 发送channel消息
@@ -126,7 +127,7 @@ namespace AgroaInvoke.Signal
         /// <param name="msgID">消息ID</param>
         public void MessageChannelSend(string channelName, string msg, string msgID)
         {
-            CallmessageChannelSend(_agoraSignalEngine, channelName, (UIntPtr)channelName.Length, msg, (UIntPtr)msg.Length, msgID, (UIntPtr)msgID.Length);
+            CallmessageChannelSend(_agoraSignalEngine, channelName, (UIntPtr)Encoding.Default.GetByteCount(channelName), msg, (UIntPtr)Encoding.Default.GetByteCount(msg), msgID, (UIntPtr)Encoding.Default.GetByteCount(msgID));
         }
         /// <summary>
         /// 设置属性
@@ -135,11 +136,11 @@ namespace AgroaInvoke.Signal
         /// <param name="value">属性值，长度小于128</param>
         public void SetAttr(string name, string value)
         {
-            if (name.Length >= 256 || value.Length >= 128)
+            if (name.Length >= 256 || Encoding.Default.GetByteCount(value) >= 128)
             {
                 throw new ArgumentException("参数长度过长。");
             }
-            CallsetAttr(_agoraSignalEngine, name, (UIntPtr)name.Length, value, (UIntPtr)value.Length);
+            CallsetAttr(_agoraSignalEngine, name, (UIntPtr)Encoding.Default.GetByteCount(name), value, (UIntPtr)Encoding.Default.GetByteCount(value));
         }
         /// <summary>
         /// 获取用户属性
@@ -147,7 +148,7 @@ namespace AgroaInvoke.Signal
         /// <param name="account">用户账户</param>
         public void GetUserAttrAll(string account)
         {
-            CallgetUserAttrAll(_agoraSignalEngine, account, (UIntPtr)account.Length);
+            CallgetUserAttrAll(_agoraSignalEngine, account, (UIntPtr)Encoding.Default.GetByteCount(account));
         }
         /// <summary>
         /// 释放引擎
