@@ -21,10 +21,10 @@ namespace MiroVan.CommonHelper.Extension
 
             foreach (var keyValuePair in paramValues)
             {
-                // "a?x=1&y=2" yields x=1 and y=2. A pair with no '=' makes columns[1] throw, and
+                // "a?x=1&y=2" yields x=1 and y=2. A pair with no '=' gets an empty value, and
                 // nothing is URL-decoded.
                 string[] columns = keyValuePair.Split('=');
-                paramCollection.Add(columns[0], columns[1]);
+                paramCollection.Add(columns[0], columns.Length > 1 ? columns[1] : string.Empty);
             }
             return paramCollection;
         }
