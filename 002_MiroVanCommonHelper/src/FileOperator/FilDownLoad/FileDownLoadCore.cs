@@ -134,7 +134,7 @@ namespace MiroVan.CommonHelper.FileOperator.FilDownLoad
             }
             catch (Exception ex)
             {
-                throw new Exception(ex.Message);
+                PopupHandler.PopupException(ex.Message);
             }
             finally
             {
@@ -161,12 +161,12 @@ namespace MiroVan.CommonHelper.FileOperator.FilDownLoad
                 using (WebResponse response = await request.GetResponseAsync().ConfigureAwait(false))
                 {
                     long fileByteSize = response.ContentLength;
-                    if (reumeDown)
+                    if (reumeDown && fileByteSize >= 0)
                     {
                         fileByteSize += fileDownLoadProperty.DownLoadByteSize;
                     }
 
-                    Tuple<decimal, FileSizeEnum> fileSizeAndSuffix = SizeSuffix(fileByteSize);
+                    Tuple<decimal, FileSizeEnum> fileSizeAndSuffix = SizeSuffix(Math.Max(fileByteSize, 0));
                     fileDownLoadProperty.FileSize = fileSizeAndSuffix.Item1;
                     fileDownLoadProperty.FileSizeUnit = fileSizeAndSuffix.Item2;
                     fileDownLoadProperty.FileByteSize = fileByteSize;
@@ -277,6 +277,8 @@ namespace MiroVan.CommonHelper.FileOperator.FilDownLoad
             }
             catch (Exception e)
             {
+                RemoveFromCurrentDictionary(fileDownLoadProperty);
+                fileDownLoadProperty.IsStart = false;
                 var webException = e as WebException;
 
                 if (webException?.Status == WebExceptionStatus.ProtocolError)
@@ -287,6 +289,8 @@ namespace MiroVan.CommonHelper.FileOperator.FilDownLoad
                         await DeleteCanceldFileAsync(fileDownLoadProperty);
                         return;
                     }
+
+                    PopupHandler.PopupException(e.Message);
                 }
                 else
                 {
