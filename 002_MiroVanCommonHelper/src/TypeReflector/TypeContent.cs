@@ -12,8 +12,11 @@ namespace MiroVan.CommonHelper.TypeReflector
 
         public TypeContent(Type type)
         {
-            if (!_types.ContainsKey(type))
-                _types.Add(type, new TypePropertyContent(type));
+            lock (_types)
+            {
+                if (!_types.ContainsKey(type))
+                    _types.Add(type, new TypePropertyContent(type));
+            }
         }
 
         public PropertyInfo GetPropertyInfo(Type type, string propertyName)
