@@ -148,7 +148,7 @@ namespace MiroVan.CommonHelper
                 return "下午好~ ";
             else if (hour >= 18 && hour < 23)
                 return "晚上好~ ";
-            else if ((hour > 0 && hour <= 5) || hour >= 23)
+            else if ((hour >= 0 && hour <= 5) || hour >= 23)
                 return "深夜好~ ";
             return "您好~ ";
         }
@@ -158,6 +158,7 @@ namespace MiroVan.CommonHelper
             var numInt = Convert.ToInt32(num);
             if (numInt <= 0) return "0";
 
+            if (numInt < 1000) return numInt.ToString();
             if (numInt < 10000) return (numInt / 1000D).ToString("#.#") + "K";
             else if (numInt >= 10000 && numInt < 100000) return (numInt / 10000D).ToString("#.#") + "W";
             else if (numInt >= 100000 && numInt < 990000) return (numInt / 10000D).ToString("#") + "W";
@@ -256,7 +257,7 @@ namespace MiroVan.CommonHelper
 
             foreach (var chr in converts)
             {
-                result.Append(((int)chr).ToString("x"));
+                result.Append(((int)chr).ToString("x2"));
             }
             return result.ToString();
         }
@@ -319,8 +320,13 @@ namespace MiroVan.CommonHelper
                 throw new ArgumentException();
             }
 
-            return new Random().Next(minValue, maxValue);
+            lock (_random)
+            {
+                return _random.Next(minValue, maxValue);
+            }
         }
+
+        private static readonly Random _random = new Random();
 
         private static readonly string[] _sizeSuffixes = { "bytes", "KB", "MB", "GB", "TB", "PB", "EB", "ZB", "YB" };
     }
