@@ -86,6 +86,11 @@ namespace MiroVan.IServices
 
         public async Task<BllResponseDataModel<object>> RefreshDataAsync()
         {
+            // Nothing loaded yet: the next page request loads the data.
+            if (_pagingProviderInfo.DataContent == null)
+            {
+                return new BllResponseDataModel<object> {Success = true, Reason = "操作成功！"};
+            }
             var currentPageCount = _pagingProviderInfo.DataContent.Count;
             _pagingProviderInfo.DataContent=new List<T>(currentPageCount);
             _pagingProviderInfo.PageIndex = 0;
