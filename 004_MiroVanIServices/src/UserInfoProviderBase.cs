@@ -87,13 +87,13 @@ namespace MiroVan.IServices
             try
             {
                 var uInfo = result.Result.ToObject<UserBaseInfo>();
-                UserBaseInfo = uInfo;
                 if (UserType !=uInfo.type)
                 {
                     result.Success = false;
                     result.Reason = "账号密码不正确";
                     return result;
                 }
+                UserBaseInfo = uInfo;
                 return result;
             }
             catch (Exception ex)
