@@ -18,7 +18,10 @@ namespace MiroVan.Model
         /// <param name="zoomRatio">缩放比例：1~1000，1-表示原图百分之1，1000-表示原图百分之1000</param>
         public static string GetImage(string imageUrl, int zoomRatio)
         {
-            UrlValidation(imageUrl);
+            if (UrlValidation(imageUrl) == false)
+            {
+                return imageUrl;
+            }
             if (zoomRatio < 1 || zoomRatio > 1000)
             {
                 throw new ArgumentOutOfRangeException("zoomRatio");
@@ -82,7 +85,8 @@ namespace MiroVan.Model
             {
                 return false;
             }
-            if (new Uri(imageUrl).Scheme.ToLowerInvariant() != "http" && new Uri(imageUrl).Scheme.ToLowerInvariant() != "https")
+            Uri uri;
+            if (!Uri.TryCreate(imageUrl, UriKind.Absolute, out uri) || (uri.Scheme.ToLowerInvariant() != "http" && uri.Scheme.ToLowerInvariant() != "https"))
             {
                 return false;
             }
