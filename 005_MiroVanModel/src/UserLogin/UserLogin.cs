@@ -70,7 +70,7 @@ namespace MiroVan.Model.UserLogin
             {
                 _isSavePwd = value;
                 RaisePropertyChanged(() => IsSavePwd);
-                OnOnPropertyChanged("Password");
+                OnOnPropertyChanged("IsSavePwd");
             }
         }
 
@@ -84,7 +84,7 @@ namespace MiroVan.Model.UserLogin
             {
                 _isAutoLogin = value;
                 RaisePropertyChanged(() => IsAutoLogin);
-                OnOnPropertyChanged("Password");
+                OnOnPropertyChanged("IsAutoLogin");
                 //如果自动登录设置为true，那么必须设置为保存密码
                 if (value)
                 {
