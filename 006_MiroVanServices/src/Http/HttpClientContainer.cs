@@ -13,6 +13,7 @@ namespace MiroVan.Services.Http
     public class HttpClientContainer
     {
         private static readonly HttpClient HttpClient;
+        private static readonly object HeaderLock = new object();
         private static AuthorizationModel _authorizationModel;
         private static bool _isRefreshedToekn;
 
@@ -39,20 +40,23 @@ namespace MiroVan.Services.Http
         {
             await Task.Delay(0);
 
-            if (!HttpClient.DefaultRequestHeaders.Contains("X-Requested-With"))
+            lock (HeaderLock)
             {
-                HttpClient.DefaultRequestHeaders.Add("X-Requested-With", "XMLHttpRequest");
-            }
-
-            //如果没有Authorization 则添加Authorization或者刷新AccessToken并且添加Authorization
-            if ((AuthorizationModel != null)&&(!HttpClient.DefaultRequestHeaders.Contains("Authorization")||_isRefreshedToekn))
-            {
-                if (HttpClient.DefaultRequestHeaders.Contains("Authorization"))
+                if (!HttpClient.DefaultRequestHeaders.Contains("X-Requested-With"))
                 {
-                    HttpClient.DefaultRequestHeaders.Remove("Authorization");
+                    HttpClient.DefaultRequestHeaders.Add("X-Requested-With", "XMLHttpRequest");
                 }
-                HttpClient.DefaultRequestHeaders.Add("Authorization", AuthorizationModel.access_token);
-                _isRefreshedToekn = false;
+
+                //如果没有Authorization 则添加Authorization或者刷新AccessToken并且添加Authorization
+                if ((AuthorizationModel != null)&&(!HttpClient.DefaultRequestHeaders.Contains("Authorization")||_isRefreshedToekn))
+                {
+                    if (HttpClient.DefaultRequestHeaders.Contains("Authorization"))
+                    {
+                        HttpClient.DefaultRequestHeaders.Remove("Authorization");
+                    }
+                    HttpClient.DefaultRequestHeaders.Add("Authorization", AuthorizationModel.access_token);
+                    _isRefreshedToekn = false;
+                }
             }
             return HttpClient;
         }
@@ -66,9 +70,12 @@ namespace MiroVan.Services.Http
                 new KeyValuePair<string, string>("grant_type", "refresh_token"),
                 new KeyValuePair<string, string>("refresh_token", _authorizationModel.refresh_token)
             };
-            if (!HttpClient.DefaultRequestHeaders.Contains("X-Requested-With"))
+            lock (HeaderLock)
             {
-                HttpClient.DefaultRequestHeaders.Add("X-Requested-With", "XMLHttpRequest");
+                if (!HttpClient.DefaultRequestHeaders.Contains("X-Requested-With"))
+                {
+                    HttpClient.DefaultRequestHeaders.Add("X-Requested-With", "XMLHttpRequest");
+                }
             }
             HttpContent formUrlEncodedContent = new FormUrlEncodedContent(postParams);
             using (var responseData = await HttpClient.PostAsync("/oauth/token", formUrlEncodedContent))
@@ -79,8 +86,11 @@ namespace MiroVan.Services.Http
                     _authorizationModel = JObject.Parse(responseString).ToObject<AuthorizationModel>();
                     _authorizationModel.ExpiresTime =
                         Utils.GetExprieTime(Convert.ToInt32(_authorizationModel.expires_in));
-                    HttpClient.DefaultRequestHeaders.Remove("Authorization");
-                    HttpClient.DefaultRequestHeaders.Add("Authorization", _authorizationModel.access_token);
+                    lock (HeaderLock)
+                    {
+                        HttpClient.DefaultRequestHeaders.Remove("Authorization");
+                        HttpClient.DefaultRequestHeaders.Add("Authorization", _authorizationModel.access_token);
+                    }
 
                     return true;
                 }
