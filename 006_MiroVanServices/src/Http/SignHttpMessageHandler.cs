@@ -21,6 +21,7 @@ namespace MiroVan.Services.Http
         private string _appId;
         private string _type;
         private string _appSecrect;
+        private readonly object _signLock = new object();
 
         /// <summary>
         /// 初始化请求中的数据
@@ -36,26 +37,29 @@ namespace MiroVan.Services.Http
         }
         protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
-            InitData();
-            //目前只对Post请求进行验签
-            if (request.Method != HttpMethod.Post)
+            lock (_signLock)
             {
-                throw new NotSupportedException("不支持非Post方法！");
+                InitData();
+                //目前只对Post请求进行验签
+                if (request.Method != HttpMethod.Post)
+                {
+                    throw new NotSupportedException("不支持非Post方法！");
+                }
+
+                //获取请求中的所有参数
+                var nameValueCollection = GetContentFromRequest(request);
+                nameValueCollection.Add("timestamp", _timeStamp);
+                nameValueCollection.Add("nounce", _nounce.ToUpper());
+                nameValueCollection.Add("appId", _appId);
+                nameValueCollection.Add("appSecret", _appSecrect);
+                var url = request.RequestUri.AbsolutePath;
+                var requestSignatures = Utils.MD5Encrypt(Utils.MD5Encrypt(HttpUtility.UrlEncode(OrganizeUrlAndParameter(url, nameValueCollection),Encoding.UTF8)?.ToUpper()).ToUpper());
+
+                request.Headers.Add("timestamp", _timeStamp);
+                request.Headers.Add("nounce", _nounce.ToUpper());
+                request.Headers.Add("appId", _appId);
+                request.Headers.Add("sign", requestSignatures.ToUpper());
             }
-
-            //获取请求中的所有参数
-            var nameValueCollection = GetContentFromRequest(request);
-            nameValueCollection.Add("timestamp", _timeStamp);
-            nameValueCollection.Add("nounce", _nounce.ToUpper());
-            nameValueCollection.Add("appId", _appId);
-            nameValueCollection.Add("appSecret", _appSecrect);
-            var url = request.RequestUri.AbsolutePath;
-            var requestSignatures = Utils.MD5Encrypt(Utils.MD5Encrypt(HttpUtility.UrlEncode(OrganizeUrlAndParameter(url, nameValueCollection),Encoding.UTF8)?.ToUpper()).ToUpper());
-
-            request.Headers.Add("timestamp", _timeStamp);
-            request.Headers.Add("nounce", _nounce.ToUpper());
-            request.Headers.Add("appId", _appId);
-            request.Headers.Add("sign", requestSignatures.ToUpper());
 
             return base.SendAsync(request, cancellationToken);
         }
