@@ -240,6 +240,7 @@ namespace MiroVan.Teacher.CustomUserControl.Panel
                 return;
             }
 
+            _isInitSignRecord = true;
             var result = await _chatRoomViewModel.GetInitSignRecordViewModel();
             foreach (var panelViewModel in result)
             {
@@ -250,8 +251,6 @@ namespace MiroVan.Teacher.CustomUserControl.Panel
                     RecordContent.Children.Add(panel);
                 });
             }
-
-            _isInitSignRecord = true;
         }
 
         private async Task InitHistoryCourseWareRecord()
