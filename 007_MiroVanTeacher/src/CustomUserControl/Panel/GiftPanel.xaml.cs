@@ -19,16 +19,23 @@ namespace MiroVan.Teacher.CustomUserControl.Panel
     public partial class GiftPanel : UserControl
     {
         private readonly GiftViewModel _viewModel = new GiftViewModel();
+        private bool _isInitialized;
 
         public GiftPanel()
         {
             InitializeComponent();
 
             this.DataContext = _viewModel;
+            // Registered here: a Loaded handler added while Loaded is raised would first run on the next load.
+            StudentMessengerRegister();
             this.Loaded += (sender, args) =>
             {
+                if (_isInitialized)
+                {
+                    return;
+                }
+                _isInitialized = true;
                 InitControls();
-                StudentMessengerRegister();
             };
         }
 
