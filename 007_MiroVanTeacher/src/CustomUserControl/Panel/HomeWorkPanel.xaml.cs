@@ -16,8 +16,10 @@ namespace MiroVan.Teacher.CustomUserControl.Panel
 
         public void SetDataContext(HomeWorkPanelViewModel homeWorkPanel)
         {
-            Loaded += (sender, args) =>
+            RoutedEventHandler handler = null;
+            handler = (sender, args) =>
             {
+                Loaded -= handler;
                 DataContext = homeWorkPanel;
                 foreach (var item in homeWorkPanel.HomeWorkModel.StudentHomeWorkUploadModels)
                 {
@@ -26,6 +28,7 @@ namespace MiroVan.Teacher.CustomUserControl.Panel
                     ContentPanel.Children.Add(homeWorkItemPanel);
                 }
             };
+            Loaded += handler;
         }
     }
 }
