@@ -84,7 +84,6 @@ namespace MiroVan.Teacher.CustomUserControl.Panel
             panel.SetDataContext(viewMdoel);
             MessageContent.Children.Add(panel);
             ScrollViewerContent.ScrollToEnd();
-            ChatTextBox.Clear();
         }
 
 
