@@ -28,6 +28,7 @@ namespace MiroVan.Teacher.CustomUserControl.Panel
     {
         private const string RadioButtonNameFormat = "RadioButton_{0}";
         private const string CoverBorderName = "MoveBackGround";
+        private int _clickVersion;
 
         #region Property
         /// <summary>
@@ -265,11 +266,13 @@ namespace MiroVan.Teacher.CustomUserControl.Panel
             RadioButton radioButton = sender as RadioButton;
             if (radioButton != null)
             {
+                int version = ++_clickVersion;
                 MoveBackGroundFun(radioButton);//背景色移动
                 Recover();//恢复初始状态
                 // The 500 ms wait matches the highlight animation, so the chosen tab turns white
                 // only once the highlight has arrived under it.
                 await Task.Delay(TimeSpan.FromMilliseconds(500));
+                if (version != _clickVersion) return;
                 ModifyButtonForeground(radioButton);//更改按钮字体颜色
                 ModifyCornerRadius(radioButton);//更改背景色边框圆角
                 // Storing the index means the next resize rebuild places the highlight and the
