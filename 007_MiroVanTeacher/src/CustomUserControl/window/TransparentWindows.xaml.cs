@@ -93,6 +93,9 @@ namespace MiroVan.Teacher.CustomUserControl.window
         #region 画布鼠标事件
         private void UIElement_OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            // A line stroke whose mouse-up fell outside the surface ends at the next press, whatever the brush.
+            if (_lineIndex.Count % 2 == 1)
+                DrawLine_OnMouseUp();
             _startPoint = e.GetPosition(PaintSurface);
 
             this.PaintSurface.Focus();
@@ -219,6 +222,11 @@ namespace MiroVan.Teacher.CustomUserControl.window
             };
 
             var endPoint = e.GetPosition(PaintSurface);
+            if (_startPoint == new Point(-1, -1))
+            {
+                _startPoint = endPoint;
+                return;
+            }
             var endX = endPoint.X;
             var endY = endPoint.Y;
 
@@ -249,7 +257,12 @@ namespace MiroVan.Teacher.CustomUserControl.window
 
         private void DrawLine_OnMouseUp()
         {
-            _lineIndex.Push(PaintSurface.Children.Count);
+            if (_lineIndex.Count % 2 == 0)
+                return;
+            if (_lineIndex.Peek() == PaintSurface.Children.Count)
+                _lineIndex.Pop();
+            else
+                _lineIndex.Push(PaintSurface.Children.Count);
         }
 
         private void DrawLine_MouseLeave()
@@ -259,6 +272,8 @@ namespace MiroVan.Teacher.CustomUserControl.window
 
         private void UndoDrawLine()
         {
+            if (_lineIndex.Count % 2 == 1)
+                DrawLine_OnMouseUp();
             if (_lineIndex.Count < 2)
             {
                 PaintSurface.Children.Clear();
