@@ -65,6 +65,7 @@ namespace MiroVan.Teacher.Views.CommentView
             // 44为title高度 90是每一个项的高度
             var pageSize = Convert.ToInt32(Math.Floor((ActualHeight - 44 - 60 - 3) / 90));
             await _parentsToMeCommentViewModel.InitData(pageSize);
+            ClearControls();
             if (_parentsToMeCommentViewModel.StudentToMeCommentPanelViewModels == null || _parentsToMeCommentViewModel.StudentToMeCommentPanelViewModels.Count<= 0)
             {
                 UIHepler.SetNoContentToPanel(CustomContentGrid, "暂无评价信息！");
