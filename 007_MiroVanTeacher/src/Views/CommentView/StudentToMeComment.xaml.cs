@@ -66,6 +66,7 @@ namespace MiroVan.Teacher.Views.CommentView
             // 44为title高度 130是每一个项的高度
             var pageSize = Convert.ToInt32(Math.Floor((ActualHeight - 44 - 60 - 3) / 130));
             await _studentToMeCommentViewModel.InitData(pageSize);
+            ClearControls();
             if (_studentToMeCommentViewModel == null || _studentToMeCommentViewModel.StudentToMeCommentPanelViewModels.Count<= 0)
             {
                 UIHepler.SetNoContentToPanel(CustomContentGrid, "暂无评价信息！");
