@@ -76,6 +76,7 @@ namespace MiroVan.Teacher.Views.CommonView
             // 采用28为标题栏高度 44为title高度
             var pageSize = Convert.ToInt32(Math.Floor((ActualHeight - 28 - 44) / 62));
             await _managerViewModel.InitData(pageSize);
+            ClearControls();
             if (_managerViewModel.StudentPanelItems == null || _managerViewModel.StudentPanelItems.Count <= 0)
             {
                 UIHepler.SetNoContentToPanel(ContentGrid, "暂无学员信息！");
