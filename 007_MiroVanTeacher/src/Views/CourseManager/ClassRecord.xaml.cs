@@ -57,6 +57,7 @@ namespace MiroVan.Teacher.Views.CourseManager
       //44为列表head部分的高度
       var maxRowCount = Convert.ToInt32(Math.Floor((ActualHeight - 44d) / 30d));
       await _viewModel.InitData(maxRowCount);
+      ClearControls();
       if (_viewModel.ClassRecordPanelViewModels.Count <= 0) { UIHepler.SetNoContentToPanel(ContentGrid, "暂无课程记录信息！"); return; }
       var currIndex = 0;
       foreach (ClassRecordPanelViewModel model in _viewModel.ClassRecordPanelViewModels)
