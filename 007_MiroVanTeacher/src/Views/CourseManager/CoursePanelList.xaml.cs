@@ -18,6 +18,7 @@ namespace MiroVan.Teacher.Views.CourseManager
     {
         CoursePanelListViewModel _coursePanelListViewModel;
         PagingControl _pagingControl = new PagingControl();
+        int _initVersion;
         public CoursePanelList()
         {
             InitializeComponent();
@@ -53,7 +54,12 @@ namespace MiroVan.Teacher.Views.CourseManager
             }
             int rowMaxNum = Convert.ToInt32(Math.Floor((ActualHeight - 44) / (230 + gapHeight / 100 * ActualHeight)));
             int pageSize = rowMaxNum * lineMaxNum;
+            int version = ++_initVersion;
             await _coursePanelListViewModel.SetCurrentPageSize(pageSize);
+            if (version != _initVersion)
+            {
+                return;
+            }
             if (_coursePanelListViewModel.CouseList == null || _coursePanelListViewModel.CouseList.Count <= 0)
             {
                 CustomContentGrid.SetNoContentToPanel("暂无课程信息！");
