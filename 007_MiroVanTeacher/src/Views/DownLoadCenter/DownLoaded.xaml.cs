@@ -46,6 +46,7 @@ namespace MiroVan.Teacher.Views.DownLoadCenter
     {
       var maxRowCount = System.Convert.ToInt32(System.Math.Floor((ActualHeight - 90d - 44d) / 30d));
       await _viewModel.Init(maxRowCount);
+      ClearControls();
       if (_viewModel.DownLoadingPanelViewModels.Count <= 0)
       {
         UIHepler.SetNoContentToPanel(ContentGrid, "暂无下载信息！");
