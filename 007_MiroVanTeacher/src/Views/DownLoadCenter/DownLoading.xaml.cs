@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using MiroVan.CommonHelper;
@@ -16,6 +17,7 @@ namespace MiroVan.Teacher.Views.DownLoadCenter
     {
         readonly DownLoadingViewModel _downLoadingViewModel = new DownLoadingViewModel();
         private bool _isInited;
+        private Task _initTask;
 
         public DownLoading()
         {
@@ -37,9 +39,11 @@ namespace MiroVan.Teacher.Views.DownLoadCenter
         {
             if (!_isInited)
             {
-                await _downLoadingViewModel.Init();
+                if (_initTask == null) _initTask = _downLoadingViewModel.Init();
+                try { await _initTask; } finally { _initTask = null; }
                 _isInited = true;
             }
+            ClearControls();
             
             if (_downLoadingViewModel.DownLoadingPanelViewModels.Count <= 0)
             {
