@@ -52,7 +52,7 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.PopupPanel
             {
                 NoInfoLabel.Visibility = Visibility.Hidden;
                 #region 暂用于填充界面
-                if (_viewModel.CommentUserPanel.Count > 3) return;
+                if (_viewModel.CommentUserPanel.Count > 3) { Show(); return; }
                 var index = 0;
                 foreach (var item in _viewModel.CommentUserPanel)
                 {
