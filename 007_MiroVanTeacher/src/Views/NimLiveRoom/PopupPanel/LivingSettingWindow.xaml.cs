@@ -18,6 +18,7 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.PopupPanel
             Closing += (sender, args) =>
             {
                 Hide();
+                _viewModel?.ReleasLocalVedioCallBack();
                 args.Cancel = true;
             };
         }
