@@ -39,6 +39,8 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.PopupPanel
             ChooseingGrid.Visibility = Visibility.Visible;
             ContentGrid.Visibility = Visibility.Collapsed;
             SuccessNotifyPanel.Visibility = Visibility.Collapsed;
+            ChooseingGrid.BeginAnimation(MarginProperty, null);
+            ContentGrid.BeginAnimation(MarginProperty, null);
             ChooseingGrid.Margin = new Thickness(0, 0, 0, 0);
             ContentGrid.Margin = new Thickness(648, 0, 0, 0);
             Show();
