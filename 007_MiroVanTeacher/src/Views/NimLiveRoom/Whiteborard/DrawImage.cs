@@ -144,6 +144,8 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.Whiteborard
 				if (string.IsNullOrEmpty(filePaintObject.FileId))
 				{
 					canvas.Background = Brushes.White;
+					_isFilping = false;
+					filePaintObjectQueue.Clear();
 					return;
 				}
 				Messenger.Default.Send(new MessengerTransmissionModel(), ConfigurationHelper.WhiteBoardPictureLoading);
@@ -178,6 +180,8 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.Whiteborard
 					if (filePaintObject.CurrentPage == 0)
 					{
 						canvas.Background = Brushes.White;
+						_isFilping = false;
+						filePaintObjectQueue.Clear();
 						return;
 					}
 					var image = new BitmapImage(new Uri(fileSaveInfo.GetImageByIndex(filePaintObject.CurrentPage).Path));
