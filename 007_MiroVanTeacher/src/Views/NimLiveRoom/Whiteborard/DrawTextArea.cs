@@ -118,7 +118,16 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.Whiteborard
                 if (string.IsNullOrEmpty(textbox.Text.Trim()))
                 {
                     _canvas.Children.Remove(textbox);
-                    textBoxs.Remove(textbox);
+                    if (textBoxs.Remove(textbox))
+                    {
+                        var jsonStr = new JObject
+                        {
+                            ["id"] = ParseName(textbox.Name),
+                            ["Content"] = ""
+                        };
+                        _paintRecorder.Add(SharpPaintObject.CreatePaintObject(new Point(0, 0), OperatorType.Delete,
+                            ScreenBurshType.TextArea, textbox.Foreground, textbox.FontSize, _canvas.RenderSize, jsonStr.ToString()));
+                    }
                 }
             }
 
@@ -234,7 +243,7 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.Whiteborard
                 _isMouseDown = false;
                 textbox.ReleaseMouseCapture();
 
-                if (_paintRecorder[_paintRecorder.Count-1].OperatorType!=OperatorType.DrawMove)
+                if (_paintRecorder.Count <= 0 || _paintRecorder[_paintRecorder.Count-1].OperatorType!=OperatorType.DrawMove)
                 {
                     return;
                 }
@@ -584,6 +593,7 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.Whiteborard
                     }
 
                     if (!isCreated &&
+                        paintRecorder[paintRecorder.Count - 1].OperatorType == OperatorType.ContentChanged &&
         (((JObject)JObject.Parse(((SharpPaintObject)paintRecorder[paintRecorder.Count - 1]).JsonExtension))["Content"].ToString().Equals(textbox.Text) ||
         string.IsNullOrEmpty(textbox.Text)))
                     {
