@@ -363,6 +363,8 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.Whiteborard
             {
                 return false;
             }
+            _laseXPoint = (float)point.X;
+            _laseYPoint = (float)point.Y;
             return true;
 
         }
@@ -604,9 +606,9 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.Whiteborard
         {
             if (_useType == UserAccountType.OnlineTeacher)
             {
-                _currentAsyncUserId = userId;
                 if (!_isEnterSyncCycle)
                 {
+                    _currentAsyncUserId = userId;
                     _isEnterSyncCycle = true;
                     //定时器时间设置
                     int sendRate = Convert.ToInt32(ConfigurationHelper.RecordSendRate);
