@@ -93,11 +93,13 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.Whiteborard
         public void Add(PaintObject paintObject)
         {
             PaintObject pointEnd = null;
-            // Only the last item of _paintingObjects is checked, even during an async cycle. For
+            // Only the last stored item is checked: during an async cycle the last cached item, or
+            // the last item of _paintingObjects while the cache is empty. For
             // example, if the last stored item is a PointerBrush and a pen stroke arrives, a
             // PointerEnd marker is stored just before the pen stroke; two pointer items in a row
             // get no marker.
-            if (_paintingObjects.Count > 0 && _paintingObjects[_paintingObjects.Count-1].ToolType == ScreenBurshType.PointerBrush && paintObject.ToolType != ScreenBurshType.PointerBrush )
+            var lastList = _isEnterAsyncCycle && _cacheList.Count > 0 ? _cacheList : _paintingObjects;
+            if (lastList.Count > 0 && lastList[lastList.Count-1].ToolType == ScreenBurshType.PointerBrush && paintObject.ToolType != ScreenBurshType.PointerBrush )
             {
                 pointEnd = new SharpPaintObject() { ToolType = ScreenBurshType.PointerBrush ,OperatorType = OperatorType.PointerEnd};//当前为激光笔时，做的一个标示
             }
@@ -299,9 +301,10 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.Whiteborard
         /// </summary>
         public void Clear()
         {
-            // The send cursor restarts at 0; _asyncIndex and _cacheList are left as they are.
+            // The send cursor restarts at 0 and _cacheList is emptied; _asyncIndex is left as it is.
             _index = 0;
             _paintingObjects.Clear();
+            _cacheList.Clear();
         }
 
         public event EventHandler OnDataOverLoad;
