@@ -80,6 +80,7 @@ namespace MiroVan.Teacher.Views.QuadeTia
             // Heights below 187 give zero or a negative count.
             var itemCount = Convert.ToInt32(System.Math.Floor((this.ActualHeight - 44 - 60 - 3) / 80));
             await _courseWareViewModel.InitData(itemCount);
+            ClearControls();
             // An empty result puts a no-content message in the grid in place of panels.
             if (_courseWareViewModel.CourseWarePanelViewModels.Count <= 0)
             {
