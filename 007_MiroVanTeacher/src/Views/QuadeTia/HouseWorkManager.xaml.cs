@@ -53,6 +53,7 @@ namespace MiroVan.Teacher.Views.QuadeTia
         {
             var count = Convert.ToInt32(Math.Floor((ActualHeight - 44 - 63) / 80));
             await _homeWorkViewModel.InitData(count);
+            ClearControls();
             if (_homeWorkViewModel.HomeWorkPanelViewModel.Count <= 0)
             {
                 UIHepler.SetNoContentToPanel(CustomContentGrid, "暂无作业信息！");
