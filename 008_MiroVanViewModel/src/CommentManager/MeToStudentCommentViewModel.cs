@@ -84,7 +84,9 @@ namespace MiroVan.ViewModel.CommentManager
                         }, "", "", "");
                     });
                     model.MeToStudentCommentModel = comment;
-                    if (comment == _meToStudentCommentModels[0])
+                    if (_meToStudentCommentModels.Count == 1)
+                        model.PanelBorderThickness = new Thickness(1, 1, 1, 1);
+                    else if (comment == _meToStudentCommentModels[0])
                         model.PanelBorderThickness = new Thickness(1, 1, 1, 0);
                     else if (comment == _meToStudentCommentModels[_meToStudentCommentModels.Count - 1])
                         model.PanelBorderThickness = new Thickness(1, 0, 1, 1);
