@@ -170,7 +170,7 @@ namespace MiroVan.ViewModel.CommonView
             {
                 CommentPopupViewModel.CommentContent = string.Empty;
             }
-            else { CurrentCommentUserId = userId; }
+            CurrentCommentUserId = userId;
 
             // The commit action captures userId from this click, so the service call targets the
             // student whose panel was clicked. When the call returns, the popup closes and then
