@@ -124,6 +124,7 @@ namespace MiroVan.ViewModel.DownLoad
             else
             {
                 this._fileDownLoadProperty = FileDownLoader.CreateFileDownLoadProperty(path);
+                this._fileDownLoader.InitFileDownLoader(this._fileDownLoadProperty);
             }
 
             // Handlers are attached after initialization but before the transfer starts, so every
