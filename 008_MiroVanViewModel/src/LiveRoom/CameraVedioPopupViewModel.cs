@@ -436,6 +436,11 @@ namespace MiroVan.ViewModel.LiveRoom
         /// </summary>
         private async Task StopCourse()
         {
+            if (_isCourseEnd)
+            {
+                return;
+            }
+
             _isCourseEnd = true;
             OnConnectionInterruptedNotify("正在关闭虚拟教室...");
             await EndClassNotifyServer();
@@ -562,7 +567,9 @@ namespace MiroVan.ViewModel.LiveRoom
                 return;
             }
 
-            if (blankViewHander.Value != _defaultUserId)
+            if (blankViewHander.Value != _defaultUserId ||
+                !_remoteViewHandler.TryGetValue(blankViewHander.Key, out var blankUid) ||
+                blankUid != _defaultUserId)
             {
                 return;
             }
@@ -720,7 +727,7 @@ namespace MiroVan.ViewModel.LiveRoom
                 var tipoMessage = uid;
                 if (EngineProvider.UserInfo.ContainsKey(Convert.ToUInt32(uid)))
                 {
-                    tipoMessage = EngineProvider.UserInfo[Convert.ToUInt32(uid)].UserName;
+                    tipoMessage = EngineProvider.UserInfo[Convert.ToUInt32(uid)]?.UserName ?? uid;
                 }
 
                 Messenger.Default.Send(new MessengerTransmissionModel()
@@ -1081,9 +1088,15 @@ namespace MiroVan.ViewModel.LiveRoom
                     };
                 }
 
-                // When the lesson countdown stops, either the extra end countdown runs or the
-                // class closes at once.
-                count.OnStop += async (sender, args) => { await SetCountDownPopup(); };
+                // When the lesson countdown stops, unless the class was already closed, either the
+                // extra end countdown runs or the class closes at once.
+                count.OnStop += async (sender, args) =>
+                {
+                    if (!_isCourseEnd)
+                    {
+                        await SetCountDownPopup();
+                    }
+                };
                 count.Start();
             }
         }
@@ -1129,14 +1142,15 @@ namespace MiroVan.ViewModel.LiveRoom
             bool isStartCountDownPanelAnimation = false;
             countDown.OnSecodChanged += (sender, args) =>
             {
-                // Each tick decrements seconds; on reaching 0 with minutes left it rolls to 59 and
-                // lowers the minute text. Example from 05:00: the first tick sets 4 minutes and
-                // seconds 59 without rewriting the seconds text, and the next tick shows 58.
-                if (--seconds <= 0)
+                // Each tick decrements seconds; on going below 0 with minutes left it rolls to 59
+                // and lowers the minute text. Example from 05:00: the first tick shows 04:59, and
+                // the next tick shows 04:58.
+                if (--seconds < 0)
                 {
                     if (min > 0)
                     {
                         seconds = 59;
+                        countDownViewModel.Secods = "59";
                         min--;
                         countDownViewModel.Minute = min >= 10 ? min.ToString() : $"0{min}";
                     }
