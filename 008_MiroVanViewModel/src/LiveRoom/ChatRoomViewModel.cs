@@ -40,7 +40,7 @@ namespace MiroVan.ViewModel.LiveRoom
             // receipt. The box is cleared without waiting for the send result.
             SendMessageCommand = new RelayCommand(() =>
             {
-                if (!string.IsNullOrEmpty(MessageText))
+                if (!string.IsNullOrWhiteSpace(MessageText))
                 {
                     EngineProvider.AgoraSignalEngine.MessageChannelSend(_dynamicKeyModel.ChannlName, HttpUtility.UrlEncode(MessageText.Trim()), "");
                     MessageText = string.Empty;
