@@ -505,6 +505,11 @@ namespace MiroVan.ViewModel.LiveRoom
             EngineProvider.AgoraEngine.ReleaseAudioManagerIntptr();
             StopPreView();
             ClearLocalVedioObj();
+            // The engine ignores null handlers, so empty ones take this page's place.
+            EngineProvider.AgoraEngine.AgroaEventHandler.ErrorEventInstance = (err, msg) => { };
+            EngineProvider.AgoraEngine.AgroaEventHandler.LastmileQualityEventInstance = quality => { };
+            EngineProvider.AgoraEngine.AgroaEventHandler.ApiCallExecutedEventInstance = (apiName, errcode) => { };
+            EngineProvider.AgoraEngine.AgroaEventHandler.AudioVolumeIndicationEventInstance = (speaker, speakerNumber, totalVolume) => { };
         }
 
         #region 网络连接
@@ -822,6 +827,7 @@ namespace MiroVan.ViewModel.LiveRoom
             Bitmap image = (Bitmap)eventArgs.Frame.Clone();
             var bi = image.BitmapToBitmapImage();
             bi.Freeze();
+            image.Dispose();
             System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
                 _vedioViewImage.Source = bi;
