@@ -335,6 +335,7 @@ namespace MiroVan.ViewModel.LiveRoom
                 }
 
                 SerCallBackEvent();
+                _isInitiazed = true;
             }
         }
 
@@ -485,15 +486,16 @@ namespace MiroVan.ViewModel.LiveRoom
                         }
                     }
 
-                    // Sends the handle found above on the UI thread with the hide token so a
+                    // When a pane holds the uid, sends its handle on the UI thread with the hide token so a
                     // listener can hide that pane.
-                    Application.Current.Dispatcher.Invoke(() =>
-                    {
-                        Messenger.Default.Send(new MessengerTransmissionModel
+                    if (pair.Value == uid)
+                        Application.Current.Dispatcher.Invoke(() =>
                         {
-                            TransmissionData = pair.Key
-                        }, ConfigurationHelper.TokenHideVedioView);
-                    });
+                            Messenger.Default.Send(new MessengerTransmissionModel
+                            {
+                                TransmissionData = pair.Key
+                            }, ConfigurationHelper.TokenHideVedioView);
+                        });
                 }
             };
 
