@@ -167,8 +167,7 @@ namespace MiroVan.ViewModel.NimLiveRoom
                     var fileInfo = FileExtensionInfo.CreateObjectByStr(item.Extension);
                     if (fileInfo == null || string.IsNullOrEmpty(ClassId) || !fileInfo.CourseId.Equals(ClassId))
                     {
-                        _isEnd = true;
-                        break;
+                        continue;
                     }
 
                     var transInfo = new DocumentInfo
