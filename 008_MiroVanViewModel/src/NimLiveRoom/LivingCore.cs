@@ -307,7 +307,7 @@ namespace MiroVan.ViewModel.NimLiveRoom
                 CustomVideo = 0,
                 RtmpUrl = rtmp,
                 SessionId = sessionId,
-                VideoQuality = (int)NIMVChatVideoQuality.kNIMVChatVideoQualityMedium,
+                VideoQuality = (int)quality,
 
             };
             switch (clientRole)
@@ -369,6 +369,7 @@ namespace MiroVan.ViewModel.NimLiveRoom
             var image = Compatibility.CreateBitmapFromIntPtr(data, (int)size, (int)width, (int)height);
             var bitMap = Compatibility.BitmapToBitmapImage(image);
             bitMap.Freeze();//为了可以跨线程访问
+            image.Dispose();
             Application.Current.Dispatcher.Invoke(() =>
             {
                 LocalVedioDataRecivedEvent?.Invoke(null, bitMap);
@@ -421,7 +422,7 @@ namespace MiroVan.ViewModel.NimLiveRoom
 
             DisableDevice(NIMDeviceType.kNIMDeviceTypeAudioIn);
 
-            DisableDevice(NIMDeviceType.kNIMDeviceTypeAudioOut);
+            DisableDevice(NIMDeviceType.kNIMDeviceTypeAudioOutChat);
             DisableDevice(NIMDeviceType.kNIMDeviceTypeVideo);
 
             Thread.Sleep(500);
