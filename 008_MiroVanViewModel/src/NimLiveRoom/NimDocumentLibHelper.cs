@@ -37,6 +37,7 @@ namespace MiroVan.ViewModel.NimLiveRoom
         private static readonly HttpClient Client = new HttpClient();
         private static List<FileSaveInfo> _customeFileSaveInfos = new List<FileSaveInfo>(); 
         private static AsyncLock _asyncLock = new AsyncLock();
+        private static AsyncLock _customGetLock = new AsyncLock();
 
         #endregion
 
@@ -361,6 +362,8 @@ namespace MiroVan.ViewModel.NimLiveRoom
                     directoryInfo.Delete(true);
                 }
                 tmpFileSaveInfos.Remove(tmpFileSaveInfo);
+                _customeFileSaveInfos.RemoveAll(s => s.Id.Equals(fileId, StringComparison.OrdinalIgnoreCase));
+                LiveGlobalInfoProvider.DocumentDowloadList.RemoveAll(s => s.Id.Equals(fileId, StringComparison.OrdinalIgnoreCase));
                 await JsonFileOperateHelper.CoverFile(_loacalFileManagerPath, tmpFileSaveInfos);
             }
         }
@@ -422,10 +425,12 @@ namespace MiroVan.ViewModel.NimLiveRoom
             }
 
 
-            using (await _asyncLock.LockAsync())
+            using (await _customGetLock.LockAsync())
             {
                 //有文档存在
-                var fileSaveInfos = await GetLocalDownloadFile();
+                List<FileSaveInfo> fileSaveInfos;
+                using (await _asyncLock.LockAsync())
+                    fileSaveInfos = await GetLocalDownloadFile();
                 var tmpFileSaveInfo = fileSaveInfos.FirstOrDefault(s => s.Id.Equals(fileId));
                 if (tmpFileSaveInfo != null)
                 {
@@ -434,16 +439,27 @@ namespace MiroVan.ViewModel.NimLiveRoom
                     return;
                 }
                 //加载远程
-                GetTranscodingFileInfo(fileId, async (int code, DocTransInfo info) =>
+                var remoteInfoSource = new TaskCompletionSource<DocTransInfo>();
+                GetTranscodingFileInfo(fileId, (int code, DocTransInfo info) =>
                 {
-                    if (code == 200)
-                    {
-                        //预先保存
-                        var localFileInfo = await DownLoadFileAsync(info);
-                        
-                        callBack?.Invoke(localFileInfo);
-                    }
+                    remoteInfoSource.TrySetResult(code == 200 ? info : null);
                 });
+                var remoteInfo = await remoteInfoSource.Task;
+                if (remoteInfo != null)
+                {
+                    //预先保存
+                    FileSaveInfo localFileInfo = null;
+                    try
+                    {
+                        localFileInfo = await DownLoadFileAsync(remoteInfo);
+                        
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine(ex);
+                    }
+                    callBack?.Invoke(localFileInfo);
+                }
             }
 
 
