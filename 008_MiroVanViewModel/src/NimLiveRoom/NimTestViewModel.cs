@@ -124,7 +124,7 @@ namespace MiroVan.ViewModel.NimLiveRoom
 
         /// <summary>
         /// Two-digit seconds text for the same panel. CourseToEndCountDown rewrites it on every
-        /// tick except the tick where the minute rolls over.
+        /// tick.
         /// </summary>
         private string _countDownSeconds;
         /// <summary>
@@ -225,7 +225,7 @@ namespace MiroVan.ViewModel.NimLiveRoom
         /// <summary>
         /// 房间Id
         /// </summary>
-        private readonly long _roomId = Convert.ToInt32(LiveGlobalInfoProvider.ReadyForClassModel.RoomId);
+        private readonly long _roomId = Convert.ToInt64(LiveGlobalInfoProvider.ReadyForClassModel.RoomId);
 
         /// <summary>
         /// 启动直播类型
@@ -671,6 +671,7 @@ namespace MiroVan.ViewModel.NimLiveRoom
             // Freezing makes the image immutable, so it can be built on the SDK thread and then
             // used on the UI thread inside the dispatcher call below.
             iamge.Freeze();
+            bitmap.Dispose();
             // Camera slots and _expandImage are bound to UI elements, hence the dispatcher hop.
             // Invoke blocks this callback until the lambda's first await.
             Application.Current.Dispatcher.Invoke(async () =>
@@ -710,11 +711,11 @@ namespace MiroVan.ViewModel.NimLiveRoom
             //连接状态通知回调
             mySession.onSessionNetStatus += OnSessionNetStatus;
             //用户加入通知回调/离开通知回调（区分当前是学生还是老师）
-            mySession.onSessionPeopleStatus += async (id, uid, status) => await OnSessionPeopleStatus(id, uid, status);
+            mySession.onSessionPeopleStatus += (id, uid, status) => Application.Current.Dispatcher.InvokeAsync(async () => await OnSessionPeopleStatus(id, uid, status));
             //直播异常通知回调
             mySession.onSessionConnectNotify += OnSessionConnectNotify;
-            // The join/leave handler is an async lambda around OnSessionPeopleStatus. The SDK
-            // therefore gets a void delegate and does not wait for the user lookup to finish.
+            // The join/leave handler queues OnSessionPeopleStatus on the UI dispatcher, so the SDK
+            // does not wait for the user lookup to finish.
             return mySession;
         }
 
@@ -784,9 +785,8 @@ namespace MiroVan.ViewModel.NimLiveRoom
                 case NIMVChatConnectErrorCode.kNIMVChatConLogout:
                     break;
                 default:
-                    // Any value not listed above throws ArgumentOutOfRangeException from inside
-                    // this SDK callback.
-                    throw new ArgumentOutOfRangeException();
+                    // Any value not listed above shows nothing.
+                    break;
             }
         }
 
@@ -845,6 +845,10 @@ namespace MiroVan.ViewModel.NimLiveRoom
                 case (int)NIMVChatTransmisson.kNIMVChatTransIn:
                     //成功加入房间
                     var userInfo = await GetUserInfoByUid(uid, uid);
+                    if (userInfo == null)
+                    {
+                        break;
+                    }
                     // GetUserInfoByUid has just placed this uid in UserBriefRecord, from the cache
                     // or from the service, so the indexer reads that entry. DataInfo is replaced
                     // with the join text.
@@ -945,6 +949,10 @@ namespace MiroVan.ViewModel.NimLiveRoom
             // Resolves the user through the cache or the service before choosing a slot. The
             // remote user's type decides the slot, not the local user's role.
             var userInfo = await GetUserInfoByUid(nimUserId, userId);
+            if (userInfo == null)
+            {
+                return;
+            }
             // A remote teacher always goes to Centre and replaces whatever that slot held.
             if (userInfo.UserType == UserAccountType.Teacher)
             {
@@ -1022,6 +1030,14 @@ namespace MiroVan.ViewModel.NimLiveRoom
             {
                 // On a miss, the service result is cached under the NIM id before it is returned.
                 var result = await GetUserInfoByUidFromService(userId);
+                if (result == null)
+                {
+                    return null;
+                }
+                if (LiveGlobalInfoProvider.UserBriefRecord.ContainsKey(nimUserId))
+                {
+                    return LiveGlobalInfoProvider.UserBriefRecord[nimUserId];
+                }
                 LiveGlobalInfoProvider.UserBriefRecord.Add(nimUserId, result);
                 return result;
             }
@@ -1106,7 +1122,14 @@ namespace MiroVan.ViewModel.NimLiveRoom
             // Copies the JSON into an unmanaged ANSI buffer for the SDK. _whiteboardSessionId is
             // only set after a successful whiteboard join and is null before that.
             var intPtr = Marshal.StringToHGlobalAnsi(data);
-            LivingCore.WhiteboardSendData(_whiteboardSessionId, intPtr, data.Length);
+            try
+            {
+                LivingCore.WhiteboardSendData(_whiteboardSessionId, intPtr, data.Length);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(intPtr);
+            }
         }
 
         /// <summary>
@@ -1421,16 +1444,17 @@ namespace MiroVan.ViewModel.NimLiveRoom
             var isStartCountDownPanelAnimation = false;
             _showCountDown.OnSecodChanged += (sender, args) =>
             {
-                // Each tick decrements seconds first. When that reaches 0 with minutes left,
-                // seconds restarts at 59 and only the minute label changes; the seconds label is
-                // next written on the following tick. Example: 60 seconds starts as min 1, seconds
-                // 0, and the first tick goes to -1, then to 59 with the minute label "00".
-                if (--seconds <= 0)
+                // Each tick decrements seconds first. When that drops below 0 with minutes left,
+                // seconds restarts at 59 and both labels change. Example: 60 seconds starts as
+                // min 1, seconds 0, and the first tick goes to -1, then to 59 with the minute
+                // label "00".
+                if (--seconds < 0)
                 {
                     if (flag > 0)
                     {
                         seconds = 59;
                         CountDownMinute = (--flag) >= 10 ? flag.ToString() : $"0{flag}";
+                        CountDownSeconds = seconds.ToString();
                     }
                 }
                 else
@@ -1559,6 +1583,7 @@ namespace MiroVan.ViewModel.NimLiveRoom
             // panel starts during teardown.
             _startClassCountDown?.StopNotRaiseEvent();
             _showCountDown?.StopNotRaiseEvent();
+            LivingCore.LocalVedioDataRecivedEvent -= LivingCoreOnLocalVedioDataRecivedEvent;
             // EndLive runs only if the video join succeeded and StartLive was called.
             if (_isStartLive)
             {
