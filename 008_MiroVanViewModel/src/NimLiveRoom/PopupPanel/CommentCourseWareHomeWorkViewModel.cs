@@ -337,8 +337,13 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
         {
             ErrorInfo = string.Empty;
 
-            // Both a non-blank description and a completed homework upload are required before
-            // anything is sent.
+            // No homework upload may be running, and both a non-blank description and a completed
+            // homework upload are required before anything is sent.
+            if (FileUploadingPanelViewModels.Any(s => s.ButtonName.Equals("作业") && !s.IsUploadButtonEnable))
+            {
+                ErrorInfo = "仍有未上传完成的文件，不能提交！";
+                return;
+            }
             if (string.IsNullOrEmpty(HomeWorkDecrbe.Trim()))
             {
                 ErrorInfo = "作业描述不能为空！";
@@ -360,14 +365,15 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
             if (_fileUplodaServerPathDic.ContainsKey("作业"))
             {
                 // The homework name is derived from the stored server path. On success the
-                // description and the homework panel are reset, but this method does not remove
-                // the dictionary entry.
+                // description and the homework panel are reset, and the dictionary entry is
+                // removed.
                 var homeworkName = Utils.GetFileName(_fileUplodaServerPathDic["作业"], "_");
                 await CommandWrapper.Wrapper(async () => await _courseService.UploadHomeWork(_courseId, _takeClassLogId, homeworkName, HomeWorkDecrbe, _fileUplodaServerPathDic["作业"], LiveGlobalInfoProvider.CourseIndex), model =>
                 {
                     if (model.Success)
                     {
                         HomeWorkDecrbe = "";
+                        _fileUplodaServerPathDic.Remove("作业");
                         FileUploadingPanelViewModels.FirstOrDefault(s => s.ButtonName.Equals("作业"))?.ReInit();
                         Messenger.Default.Send(new MessengerTransmissionModel() { ShowMessage = "上传成功!" },
                             ConfigurationHelper.TokenWaterMarkTooltip);
@@ -384,6 +390,11 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
         {
             ErrorInfo = string.Empty;
 
+            if (FileUploadingPanelViewModels.Any(s => s.ButtonName.Equals("课件") && !s.IsUploadButtonEnable))
+            {
+                ErrorInfo = "仍有未上传完成的文件，不能提交！";
+                return;
+            }
             //至少需要上传或选择一个课件
             if (!_fileUplodaServerPathDic.ContainsKey("课件"))
             {
@@ -422,13 +433,19 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
                 courseWareModels.Add(model);
             }
             // The whole list goes out as one JSON array whose field names come from the
-            // JsonProperty attributes; on success only the courseware upload panel is reset.
+            // JsonProperty attributes; on success the courseware upload panel is reset, its stored
+            // path removed and the checked items cleared.
             await CommandWrapper.Wrapper(async () => await _courseService.UploadCourseWareBatch(JsonConvert.SerializeObject(courseWareModels)),
                 model =>
                 {
                     if (model.Success)
                     {
                         FileUploadingPanelViewModels.FirstOrDefault(s => s.ButtonName.Equals("课件"))?.ReInit();
+                        _fileUplodaServerPathDic.Remove("课件");
+                        foreach (var item in _courseWareChoosingViewModels.Where(s => s.IsChecked))
+                        {
+                            item.IsChecked = false;
+                        }
                         Messenger.Default.Send(new MessengerTransmissionModel() {ShowMessage = "上传成功!"},
                             ConfigurationHelper.TokenWaterMarkTooltip);
                     }
