@@ -270,6 +270,7 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
             DeleteCommand = new RelayCommand(DeleteAction);
             RetryCommand = new RelayCommand(RetryAction);
             UseCommand = new RelayCommand(UseAction);
+            _timer.Tick += (sender, args) => TimerOnTick();
             switch (state)
             {
                 case LiveRoomFilePanelState.Uploading:
@@ -307,9 +308,9 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
         /// </summary>
         private async void RetryAction()
         {
-            await StartUpload(_localFilePath);
             UploadingState();
             MessengerNotifyStateChanged(LiveRoomFilePanelState.Uploading);
+            await StartUpload(_localFilePath);
         }
 
         /// <summary>
@@ -422,6 +423,7 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
             {
                 _documentHelper.DeleteFile(_fileId, DeleteCommandCallBack);
             }
+            _timer.Stop();
             RaiseOnCanceledUploadEvent();
         }
 
@@ -445,6 +447,7 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
         {
             _localFilePath = completePath;
             _startUploadDateITime = DateTime.Now;
+            _lastUploadByteSize = 0;
             _documentHelper.RegiterTransCodingCallBack(TransCodingCallBack);
             return await _documentHelper.UploadFile(completePath, _taskId, LiveGlobalInfoProvider.ClassId,
                 LiveGlobalInfoProvider.TakeClassLogId, LiveGlobalInfoProvider.CourseIndex, UploadResultHandler, ProgressResultHandler);
@@ -541,6 +544,7 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
                         LiveGlobalInfoProvider.DocumentList.Add(model);
                         break;
                     case NIMDocTranscodingState.Failed:
+                        _timer.Stop();
                         SetErrorPrompt("转码失败！");
                         break;
                     default:
@@ -567,7 +571,6 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
         private void FakeTransCodingProgress()
         {
             _timer.Interval = TimeSpan.FromSeconds(1);
-            _timer.Tick += (sender, args) => TimerOnTick();
             _timer.Start();
         }
 
