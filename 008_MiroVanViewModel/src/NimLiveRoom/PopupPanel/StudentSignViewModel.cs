@@ -42,6 +42,7 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
 
         private void ChatRoomViewModelOnSignEndEvent(object sender, NIMChatRoom.Message message)
         {
+            _chatRoomViewModel.SignEndEvent -= ChatRoomViewModelOnSignEndEvent;
             _countDown.Stop();
         }
 
@@ -71,7 +72,8 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
         private bool _isSign;
         private void CountDownOnOnStop(object sender, EventArgs eventArgs)
         {
-            State = _isSign ? StudentSignState.Know : StudentSignState.UnKnow;
+            _chatRoomViewModel.SignEndEvent -= ChatRoomViewModelOnSignEndEvent;
+            State = _isSign ? StudentSignState.Signed : StudentSignState.NotSign;
             NotifyUiStateChanged(State);
         }
 
