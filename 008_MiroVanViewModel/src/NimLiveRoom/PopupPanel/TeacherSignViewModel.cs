@@ -130,6 +130,7 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
         private void SendSignAction()
         {
             CountDownSecond = SignTickSecond;
+            SignNumber = 0;
             _countDown = new ViewModelHelper.CountDown(CountDownSecond);
 
             _countDown.OnStart += CountDownOnOnStart;
@@ -140,6 +141,7 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
 
         private void CountDownOnOnStop(object sender, EventArgs eventArgs)
         {
+            _chatRoomViewModel.RecivedSignCallBackEvent -= ChatRoomViewModelOnRecivedSignCallBackEvent;
             _signRecorder.SignEndTime = DateTime.Now;
             _signRecorder.ActualSignNumber = _signRecorder.StudentInfos.Count(s => s.IsSign);
             var recordCommand = new SignRecordCommand(_classId);
@@ -164,6 +166,7 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
             };
 
             _chatRoomViewModel.SendAuthorityMessage(MessageType.StudentSign,string.Empty,SignTickSecond.ToString());
+            _chatRoomViewModel.RecivedSignCallBackEvent -= ChatRoomViewModelOnRecivedSignCallBackEvent;
             _chatRoomViewModel.RecivedSignCallBackEvent += ChatRoomViewModelOnRecivedSignCallBackEvent;
       
             NotifyUiStateChanged(TeacherSignState.Siging);
