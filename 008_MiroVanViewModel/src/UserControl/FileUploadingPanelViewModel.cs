@@ -269,6 +269,7 @@ namespace MiroVan.ViewModel.UserControl
         /// </summary>
         public void ReInit()
         {
+            _serverFilePath = "";
             InitData();
         }
 
@@ -301,6 +302,7 @@ namespace MiroVan.ViewModel.UserControl
                 // Baseline for ProgressCallBack: the first display update comes at least one
                 // second after this point, and the first speed is measured from here.
                 _startDateITime = DateTime.Now;
+                _lastDownLoadByteSize = 0;
                 // Sets _isStartUpload, which from this point lets CancelCommand cancel the upload.
                 OnOnUploadStarted();
                 IsUploadButtonEnable = false; //上传创建文件夹的时候要禁止上传本地文件，否则可能会导致oss文件删除
@@ -308,15 +310,16 @@ namespace MiroVan.ViewModel.UserControl
                 // upload returns a path; if this upload throws or returns an empty path, the old
                 // file is not deleted here.
                 var lastServerFilePath = _serverFilePath;
-                // The returned path replaces _serverFilePath; the helper receives the user id, the
+                // A non-empty returned path replaces _serverFilePath; the helper receives the user id, the
                 // local path, the course id, the progress callback and the current cancellation
                 // source.
-                _serverFilePath = await _ossHelper.UploadFileAsync(UserInfoProviderBase.CurrentUser.UserBaseInfo.id, completePath,_courseId,
+                var serverFilePath = await _ossHelper.UploadFileAsync(UserInfoProviderBase.CurrentUser.UserBaseInfo.id, completePath,_courseId,
                     ProgressCallBack, _cancellationTokenSource);
-                if (!string.IsNullOrEmpty(_serverFilePath))
+                if (!string.IsNullOrEmpty(serverFilePath))
                 {
                     if (!string.IsNullOrEmpty(lastServerFilePath))
                         _ossHelper.DeleteFile(lastServerFilePath);
+                    _serverFilePath = serverFilePath;
                     lastServerFilePath = _serverFilePath;
                     _isUploadCompleted = true;
                     // The event text joins ButtonName, an underscore and the file URL: for
@@ -386,6 +389,7 @@ namespace MiroVan.ViewModel.UserControl
             else if(!string.IsNullOrEmpty(_serverFilePath))
             {
                 _ossHelper.DeleteFile(_serverFilePath);
+                _serverFilePath = "";
                 // The panel returns to its idle display, and OnFileDelete then carries ButtonName
                 // to identify which panel's file was removed.
                 InitData();
