@@ -46,8 +46,11 @@ namespace MiroVan.ViewModel.ViewModelHelper
             {
                 if (_ossHelper == null)
                 {
-                    _ossHelper = new AliOssHelper();
-                    await _ossHelper.InitOssClient();
+                    var helper = new AliOssHelper();
+                    await helper.InitOssClient();
+                    if (helper._ossClient == null)
+                        return helper;
+                    _ossHelper = helper;
                 }
 
                 return _ossHelper;
@@ -62,7 +65,7 @@ namespace MiroVan.ViewModel.ViewModelHelper
         {
             if(_accessOauthModel == null)
                 await GetAliOauthAccessModel();
-            if(_ossClient == null)
+            if(_ossClient == null && _accessOauthModel != null)
                 _ossClient = new OssClient(new Uri(_endpoint), _accessOauthModel.AccessKeyId,
                     _accessOauthModel.AccessKeySecret, _accessOauthModel.SecurityToken);
         }
@@ -147,7 +150,7 @@ namespace MiroVan.ViewModel.ViewModelHelper
             //文件大小
             try
             {
-                using (var fs = File.Open(fileName, FileMode.Open))
+                using (var fs = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     fs.Position = 0;
                     if (fs.Length > _uplodaFileSizeLimit)
