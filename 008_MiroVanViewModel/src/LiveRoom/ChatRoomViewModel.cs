@@ -107,7 +107,7 @@ namespace MiroVan.ViewModel.LiveRoom
                 async (id, size, account, accountSize, uid, msg, msgSize) =>
                 {
                     uint accountKey = Convert.ToUInt32(account);
-                    if (EngineProvider.UserInfo.ContainsKey(accountKey))
+                    if (EngineProvider.UserInfo.ContainsKey(accountKey) && EngineProvider.UserInfo[accountKey] != null)
                         NotifyUiReceivedMessage(EngineProvider.UserInfo[accountKey], msg);
                     else
                     {
