@@ -43,6 +43,7 @@ namespace MiroVan.Teacher.Views.CommonView
         {
             var count = Convert.ToInt32(Math.Floor((ActualHeight - 44) / 80));
             await _courseWareViewModel.InitData(count);
+            ClearControls();
             if (_courseWareViewModel.CourseWarePanelViewModels == null || _courseWareViewModel.CourseWarePanelViewModels.Count <= 0)
             {
                 UIHepler.SetNoContentToPanel(CustomContentGrid, "暂无课件信息！");

@@ -44,6 +44,7 @@ namespace MiroVan.Teacher.Views.CommonView
         {
             var count = Convert.ToInt32(Math.Floor((ActualHeight - 44) / 80));
             await _homeWorkViewModel.InitData(count);
+            ClearControls();
             if (_homeWorkViewModel.HomeWorkPanelViewModel == null || _homeWorkViewModel.HomeWorkPanelViewModel.Count <= 0)
             {
                 UIHepler.SetNoContentToPanel(CustomContentGrid, "暂无作业信息！");
