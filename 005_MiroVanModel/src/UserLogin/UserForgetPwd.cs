@@ -19,7 +19,7 @@ namespace MiroVan.Model.UserLogin
         /// 登录账户
         /// </summary>
         [Required(ErrorMessage = "不能为空")]
-        [RegularExpression(@"^[1]+[3,4,5,8]+\d{9}", ErrorMessage = "手机号不正确")]
+        [RegularExpression(@"^[1]+[3-9]+\d{9}", ErrorMessage = "手机号不正确")]
         public string Account 
         { 
             get { return _account; }
