@@ -104,7 +104,9 @@ namespace MiroVan.ViewModel.CommentManager
                         });
                     });
                     model.StudentToMeCommentModel = comment;
-                    if (comment == _studentToMeComments[0])
+                    if (_studentToMeComments.Count == 1)
+                        model.PanelBorderThickness = new Thickness(1, 1, 1, 1);
+                    else if (comment == _studentToMeComments[0])
                         model.PanelBorderThickness = new Thickness(1, 1, 1, 0);
                     else if (comment == _studentToMeComments[_studentToMeComments.Count - 1])
                         model.PanelBorderThickness = new Thickness(1, 0, 1, 1);

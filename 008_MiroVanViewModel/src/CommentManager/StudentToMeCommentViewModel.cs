@@ -144,7 +144,11 @@ namespace MiroVan.ViewModel.CommentManager
                               });
                     studentToMeCommentPanelViewModel.StudentToMeCommentModel = studentToMeCommentModel;
 
-                    if (studentToMeCommentModel == _studentToMeComments[0])
+                    if (_studentToMeComments.Count == 1)
+                    {
+                        studentToMeCommentPanelViewModel.PanelBorderThickness = new Thickness(1, 1, 1, 1);
+                    }
+                    else if (studentToMeCommentModel == _studentToMeComments[0])
                     {
                         studentToMeCommentPanelViewModel.PanelBorderThickness = new Thickness(1, 1, 1, 0);
                     }

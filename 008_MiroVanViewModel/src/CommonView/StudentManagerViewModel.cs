@@ -122,9 +122,13 @@ namespace MiroVan.ViewModel.CommonView
 
                     // The first panel drops its bottom edge and the last panel drops its top edge,
                     // while middle panels keep all four edges. With three students this gives
-                    // (1,1,1,0), then (1,1,1,1), then (1,0,1,1). A single student matches the
-                    // first branch and gets (1,1,1,0).
-                    if (item == _student[0])
+                    // (1,1,1,0), then (1,1,1,1), then (1,0,1,1). A single student keeps all four
+                    // edges.
+                    if (_student.Count == 1)
+                    {
+                        viewModel.PanelBorderThickness = new System.Windows.Thickness(1, 1, 1, 1);
+                    }
+                    else if (item == _student[0])
                     {
                         viewModel.PanelBorderThickness = new System.Windows.Thickness(1, 1, 1, 0);
                     }
