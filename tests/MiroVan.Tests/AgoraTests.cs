@@ -161,6 +161,9 @@ namespace MiroVan.Tests
                 teacher.MessageChannelSend("class-1", "hello+class", "m1");
                 Assert.Equal("m1", Take(sent));
                 Assert.Equal("class-1/7/hello+class", Take(received));
+                teacher.MessageChannelSend("class-1", "同学们好", "m2");
+                Assert.Equal("m2", Take(sent));
+                Assert.Equal("class-1/7/同学们好", Take(received));
             }
             finally
             {

@@ -41,7 +41,10 @@ namespace MiroVan.Tests
                 try
                 {
                     response.StatusCode = from == 0 ? 200 : 206;
-                    response.ContentLength64 = Content.Length - from;
+                    if (context.Request.Url.AbsolutePath.EndsWith("chunked.bin"))
+                        response.SendChunked = true;
+                    else
+                        response.ContentLength64 = Content.Length - from;
                     var head = Math.Min(64 * 1024, Content.Length - from);
                     await response.OutputStream.WriteAsync(Content, from, head);
                     await response.OutputStream.FlushAsync();
@@ -99,6 +102,19 @@ namespace MiroVan.Tests
             Assert.Equal(Content, File.ReadAllBytes(path));
             var core = await FileDownLoadCore.GetCurrentAsyncs();
             Assert.Contains(await core.GetJsonFileItemCompletedAsync(), f => f.FileUrl == Prefix + "lesson.bin");
+        }
+
+        [Fact]
+        public async Task ADownloadSentWithoutALengthCompletes()
+        {
+            var downLoader = new FileDownLoader(Prefix + "chunked.bin");
+            var completed = Signal(h => downLoader.OnCompleted += h);
+
+            await downLoader.StartDownLoad();
+            _gate.Release();
+            await Within(completed);
+
+            Assert.Equal(Content, File.ReadAllBytes(ConfigurationHelper.DownLoadingDic + "/" + downLoader.GetFileName()));
         }
 
         [Fact]

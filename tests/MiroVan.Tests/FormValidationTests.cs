@@ -30,6 +30,15 @@ namespace MiroVan.Tests
             Assert.False(model.ValidateAll());
             Assert.Equal("手机号不正确", errors["Account"]);
 
+            model.Account = "1,123456789";
+            errors.Clear();
+            Assert.False(model.ValidateAll());
+            Assert.Equal("手机号不正确", errors["Account"]);
+
+            model.Account = "17712345678";
+            errors.Clear();
+            Assert.True(model.ValidateAll());
+
             model.Account = "13800000001";
             errors.Clear();
             Assert.True(model.ValidateAll());

@@ -60,12 +60,12 @@ namespace MiroVan.Tests
             return path;
         }
 
-        /// <summary>A one-page PDF uploaded earlier in course k1 for a lesson, through NimDocumentLibHelper.UploadFile.</summary>
-        private static async Task<string> Uploaded(string name, string lesson)
+        /// <summary>A one-page PDF uploaded earlier in a course (k1 unless given) for a lesson, through NimDocumentLibHelper.UploadFile.</summary>
+        private static async Task<string> Uploaded(string name, string lesson, string courseId = "k1")
         {
             var path = Doc(name, 1);
             var uploaded = new TaskCompletionSource<int>();
-            Assert.Equal(FileUploadResponseCode.FileStartUpload, await new NimDocumentLibHelper().UploadFile(path, name, "k1", lesson, 1,
+            Assert.Equal(FileUploadResponseCode.FileStartUpload, await new NimDocumentLibHelper().UploadFile(path, name, courseId, lesson, 1,
                 (code, url, json, data) => uploaded.TrySetResult(code), (done, total, json, data) => { }));
             Assert.Equal(200, await uploaded.Task);
             return path;
@@ -116,6 +116,12 @@ namespace MiroVan.Tests
             var used = await Use(item.UseCommand);
             Assert.Equal(2, used.PictureInfos.Count(p => File.Exists(p.Path)));
             Assert.Same(used, await Use(item.UseCommand));
+
+            // A newer document of another course in the platform's list hides none of this course's.
+            await Uploaded("other-course.pdf", "L90", "k9");
+            LiveGlobalInfoProvider.DocumentList.Clear();
+            await EnterClass(Teacher, TeacherPassword, UserAccountType.Teacher, "k1", "L11");
+            Assert.Contains(LiveGlobalInfoProvider.DocumentList, d => d.TransDocumentInfo.Name == "history.pdf");
 
             var missing = new HistoryCourseWareItemViewModel { DocTrans = new DocTransInfo() };
             var notice = await After(ConfigurationHelper.TokenLiveInfoPopup, () => missing.UseCommand.Execute(null));

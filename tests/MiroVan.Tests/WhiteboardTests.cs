@@ -94,6 +94,13 @@ namespace MiroVan.Tests
             Assert.Equal(ScreenBurshType.Clear, received.ToolType);
             student.Clear();
             Assert.Equal(new[] { 0, 0 }, new[] { teacher.Count, student.Count });
+
+            // A clear during a sync answer also drops the strokes held back till it ends.
+            teacher.EnterAsyncCycle();
+            teacher.Add(Stroke(ScreenBurshType.Line, OperatorType.DrawStart, 0.3f));
+            teacher.Clear();
+            teacher.ExitAsyncCycle();
+            Assert.Equal(0, teacher.Count);
         }
 
         [Fact]
