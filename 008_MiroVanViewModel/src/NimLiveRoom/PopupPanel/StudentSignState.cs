@@ -5,8 +5,6 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
         Siging,
         Signed,
         NotSign,
-        NotBegin = Siging,
-        Know = Signed,
-        UnKnow = NotSign
+        NotBegin = Siging
     }
 }
