@@ -328,7 +328,6 @@ namespace MiroVan.CommonHelper
         Student = 0,
         Teacher = 1,
         Agency = 2,
-        t = Teacher,
         InnerClient = 3,
         OnlineTeacher = Teacher
     }

@@ -40,7 +40,7 @@ namespace MiroVan.Model.AutoMapperProfile
                 .ForMember(entity=>entity.UserAvater,opt=>opt.MapFrom(src=>src.avatar))
                 .ForMember(entity=>entity.UserName,opt=>opt.MapFrom(src=>src.name))
                 .ForMember(entity=>entity.UserId,opt=>opt.MapFrom(src=>src.userId))
-                .ForMember(entity=>entity.UserTitle,opt=>opt.MapFrom(src=>src.userType==UserAccountType.t?"老师":"学生"))
+                .ForMember(entity=>entity.UserTitle,opt=>opt.MapFrom(src=>src.userType==UserAccountType.Teacher?"老师":"学生"))
                 .ForMember(entity=>entity.UserType,opt=>opt.MapFrom(src=>src.userType));
             #endregion
 
