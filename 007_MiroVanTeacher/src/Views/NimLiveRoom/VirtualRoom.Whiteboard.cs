@@ -82,7 +82,7 @@ namespace MiroVan.Teacher.Views.NimLiveRoom
         {
             if (!string.IsNullOrEmpty(data))
             {
-                ((NimTestViewModel)DataContext).SendWhitboardData(data);
+                _viewModel.SendWhitboardData(data);
             }
         }
 
