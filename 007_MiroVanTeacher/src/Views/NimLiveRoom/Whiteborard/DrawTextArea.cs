@@ -293,7 +293,7 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.Whiteborard
                     
                     if (!isCreated && 
                         _paintRecorder[_paintRecorder.Count - 1].OperatorType == OperatorType.ContentChanged &&
-        (((JObject)JObject.Parse(((SharpPaintObject)_paintRecorder[_paintRecorder.Count - 1]).JsonExtension))["Content"].ToString().Equals(textbox.Text) ||
+        (JObject.Parse(((SharpPaintObject)_paintRecorder[_paintRecorder.Count - 1]).JsonExtension)["Content"].ToString().Equals(textbox.Text) ||
         string.IsNullOrEmpty(textbox.Text)))
                     {
                         return;
@@ -594,7 +594,7 @@ namespace MiroVan.Teacher.Views.NimLiveRoom.Whiteborard
 
                     if (!isCreated &&
                         paintRecorder[paintRecorder.Count - 1].OperatorType == OperatorType.ContentChanged &&
-        (((JObject)JObject.Parse(((SharpPaintObject)paintRecorder[paintRecorder.Count - 1]).JsonExtension))["Content"].ToString().Equals(textbox.Text) ||
+        (JObject.Parse(((SharpPaintObject)paintRecorder[paintRecorder.Count - 1]).JsonExtension)["Content"].ToString().Equals(textbox.Text) ||
         string.IsNullOrEmpty(textbox.Text)))
                     {
                         return;
