@@ -59,6 +59,7 @@ namespace AgroaInvoke
             _appId = appId;
             //创建rtc对象
             _rtcEngine = CalldCeateAgoraRtcEngine();
+            _rtcEngineEx = _rtcEngine;
             AgroaEventHandler = new AgoraEventHandler();
             //创建事件对象
             _eventHandler = CreateRtcEventHandler(AgroaEventHandler.EventContainer);

@@ -122,6 +122,7 @@ namespace MiroVan.Tests
                 Assert.False(frames.TryTake(out _, 300));
                 student.EnableVideo();
                 Assert.Equal(Tuple.Create(2u, 640, 480), Take(frames));
+                Assert.Equal(0, student.SetVideoProfileEx(1920, 1080, 15, 900));
 
                 Assert.Equal(0, teacher.StartScreenCapture(IntPtr.Zero));
                 Assert.Equal("che.video.start_screen_capture", Take(apis));
