@@ -433,7 +433,7 @@ namespace MiroVan.CommonHelper
             {
                 throw new ArgumentNullException(nameof(filePath));
             }
-            if (null == fileList || fileList.Count <= 0)
+            if (null == fileList)
             {
                 return;
             }

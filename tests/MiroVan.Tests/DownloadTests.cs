@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -136,7 +137,7 @@ namespace MiroVan.Tests
         }
 
         [Fact]
-        public async Task UnsupportedDownloadsFreeTheirSlotsAndAnEmptyRecordFileReadsAsEmpty()
+        public async Task UnsupportedOrRepeatedDownloadsFreeTheirSlotsAndAnEmptiedRecordFileReadsAsEmpty()
         {
             // Only three downloads run at once; FTP is refused, and each refusal must free its slot.
             for (var i = 0; i < 5; i++)
@@ -144,8 +145,23 @@ namespace MiroVan.Tests
                 await Within(new FileDownLoader("ftp://127.0.0.1/file" + i + ".bin").StartDownLoad());
             }
 
+            // Starting a running download again takes no slot.
+            var running = new FileDownLoader(Prefix + "again.bin");
+            var completed = Signal(h => running.OnCompleted += h);
+            await running.StartDownLoad();
+            for (var i = 0; i < 3; i++)
+            {
+                await Within(running.StartDownLoad());
+            }
+            _gate.Release();
+            await Within(completed);
+
             var emptyFile = Path.Combine(TestHost.WorkDir, "empty.json");
             File.WriteAllText(emptyFile, "");
+            Assert.Empty(await JsonFileOperateHelper.GetAllItemsAsync<FileDownLoadProperty>(emptyFile));
+            // A list written back with its last item removed is read back empty.
+            await JsonFileOperateHelper.CoverFile(emptyFile, new List<FileDownLoadProperty> { FileDownLoader.CreateFileDownLoadProperty(Prefix + "gone.bin") });
+            await JsonFileOperateHelper.CoverFile(emptyFile, new List<FileDownLoadProperty>());
             Assert.Empty(await JsonFileOperateHelper.GetAllItemsAsync<FileDownLoadProperty>(emptyFile));
         }
     }

@@ -327,6 +327,10 @@ namespace MiroVan.CommonHelper.FileOperator.FilDownLoad
             await _semaphore.WaitAsync();
 
             Task taskInRun = _taskCollection.GetNextTask();
+            if (taskInRun == null)
+            {
+                _semaphore.Release();
+            }
             taskInRun?.Start();
         }
 
