@@ -170,7 +170,7 @@ namespace AgroaInvoke.Signal
             var propertyInfos=  typeContent.GetPropertyInfos(type);
             foreach (var item in propertyInfos)
             {
-                SetAttr(item.Name, item.GetValue(obj).ToString());
+                SetAttr(item.Name, Convert.ToString(item.GetValue(obj)));
             }
         }
         public void Logout()
