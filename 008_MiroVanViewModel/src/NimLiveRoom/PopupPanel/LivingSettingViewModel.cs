@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GalaSoft.MvvmLight;
+using MiroVan.CommonHelper;
 using NIM;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
@@ -239,7 +240,7 @@ namespace MiroVan.ViewModel.NimLiveRoom.PopupPanel
         {
             if (!ret)
             {
-                throw new Exception(type.ToString());
+                FileOutput.WriteLog($"设备启动失败：{type}");
             }
         }
     }
