@@ -120,8 +120,8 @@ namespace MiroVan.ViewModel.CourseViewModel
         }
 
         /// <summary>
-        /// Starts as the hint about entering ten minutes before class, and is set to null once a
-        /// nearest class is found or fewer than ten minutes remain.
+        /// Starts as the hint about entering ten minutes before class, and is set to null once the
+        /// nearest class has started or fewer than ten minutes remain.
         /// </summary>
         public string ButtonToolTips
         {
@@ -258,12 +258,10 @@ namespace MiroVan.ViewModel.CourseViewModel
                     {
                         DateTime nowTime = await TimeProvider.GetCurrentTimeAsync();
                         // A course remembered from an earlier call that has already ended is
-                        // forgotten. This call then returns without adopting the newly fetched
-                        // class, so the next call is the one that picks it up.
+                        // forgotten, and the newly fetched class is then weighed below.
                         if (_startingCourse?.endTime != null && _startingCourse != null && nowTime > _startingCourse.endTime.Value)
                         {
                             _startingCourse = null;
-                            return;
                         }
 
                         var timeSpan = course.classTime.Value - nowTime;
@@ -282,13 +280,14 @@ namespace MiroVan.ViewModel.CourseViewModel
                             CountDown(timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
                             _startingCourse = course;
                         }
-
-                        // These lines run whether or not the countdown branch ran, so a class more
-                        // than a day away, or one already started, still becomes _startingCourse
-                        // and clears the hint.
-                        ButtonToolTips = null;
+                        else if (course.classTime < nowTime)
+                        {
+                            // A class already started becomes _startingCourse and clears the hint;
+                            // a class more than a day away is only named.
+                            ButtonToolTips = null;
+                            _startingCourse = course;
+                        }
                         ClosestCourse = course.subjectName;
-                        _startingCourse = course;
                     }
 
                     return;
