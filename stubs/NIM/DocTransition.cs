@@ -103,6 +103,7 @@ namespace NIM.DocTransition
         private static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAABAAAAAJCAAAAAAeQfPuAAAAD0lEQVR42mP4jwYYBokAAOAHj3EdG5ZfAAAAAElFTkSuQmCC");
         private static HttpListener _listener;
         private static DocTransDelegate _notify;
+        private static readonly object NotifyOrder = new object();
 
         internal static DocTransInfo Keep(string filePath, NIM.Nos.DocTransitionParams param)
         {
@@ -122,7 +123,11 @@ namespace NIM.DocTransition
             return info;
         }
 
-        internal static void Notify(DocTransInfo info) => _notify?.Invoke(200, info);
+        // Like the SDK's one callback thread, notices are delivered one at a time.
+        internal static void Notify(DocTransInfo info)
+        {
+            lock (NotifyOrder) _notify?.Invoke(200, info);
+        }
 
         private static void Serve()
         {
